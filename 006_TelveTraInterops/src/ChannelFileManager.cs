@@ -1,0 +1,56 @@
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using TelveTra.BusinessModel.Entities;
+
+namespace TelveTra.Interops
+{
+    public static class ChannelFileManager
+    {
+        // Helper method for channels for stream dekoder
+        public static Collection<Channel> ReadSDChannels()
+        {
+            Collection<Channel> allChannels = ReadChannels();
+
+            // SD means no Request containing "dvbs2" and no Name containing "HD"; both checks are
+            // case-sensitive, and a null Request or Name would throw here.
+            return new Collection<Channel>(allChannels.Where(x => !x.Request.Contains("dvbs2") && !x.Name.Contains("HD")).ToList());
+        }
+
+        // If client would like to see HD StreamingChannel
+        public static Collection<Channel> ReadAllChannels()
+        {
+            return ReadChannels();
+        }
+
+        private static Collection<Channel> ReadChannels()
+        {
+            // GetCallingAssembly returns the assembly of the caller, so the resource is found only
+            // when that assembly embeds "TelveTra.Interops.Assets.Channels.xml"; otherwise stream
+            // is null and the reader constructor throws.
+            Assembly thisExe = Assembly.GetCallingAssembly();
+
+            XDocument channelsRoot;
+            using (Stream stream = thisExe.GetManifestResourceStream("TelveTra.Interops.Assets.Channels.xml"))
+            using (var reader = new StreamReader(stream))
+            {
+                channelsRoot = XDocument.Load(reader);
+
+                var channels = from query in channelsRoot.Descendants("Channel")
+                               select new Channel()
+                               {
+                                   // The explicit int cast throws when a Channel element has no
+                                   // Number attribute, while missing Name or Request elements
+                                   // become null.
+                                   Number = (int)query.Attribute("Number"),
+                                   Name = (string)query.Element("Name"),
+                                   Request = (string)query.Element("Request")
+                               };
+                // ToList runs the query inside the using block, before the stream is disposed.
+                return new Collection<Channel>(channels.Cast<Channel>().ToList());
+            }
+        }
+    }
+}
