@@ -8,7 +8,7 @@ namespace TelveTra.Interops
     /// <summary>
     /// XML round trip of settings objects, used to store them as single appSettings strings.
     /// </summary>
-    internal static class ObjectSerializer<T>
+    public static class ObjectSerializer<T>
     {
         public static string SerializeObject(T value)
         {

@@ -106,6 +106,63 @@ namespace TelveTra.BusinessModel.Entities
   }
 
   /// <summary>
+  /// The schema's "device" element; the lists start empty so ToString works when the description
+  /// leaves them out.
+  /// </summary>
+  public class DeviceType
+  {
+    private string friendlyNameField;
+
+    private IconListType iconListField;
+
+    private ServiceListType serviceListField;
+
+    private DeviceListType deviceListField;
+
+    public DeviceType()
+    {
+      this.iconListField = new IconListType();
+      this.serviceListField = new ServiceListType();
+      this.deviceListField = new DeviceListType();
+    }
+
+    public string friendlyName
+    {
+      get { return friendlyNameField; }
+      set { friendlyNameField = value; }
+    }
+
+    public IconListType iconList
+    {
+      get { return iconListField; }
+      set { iconListField = value; }
+    }
+
+    public ServiceListType serviceList
+    {
+      get { return serviceListField; }
+      set { serviceListField = value; }
+    }
+
+    public DeviceListType deviceList
+    {
+      get { return deviceListField; }
+      set { deviceListField = value; }
+    }
+
+    public override string ToString()
+    {
+      StringBuilder result = new StringBuilder();
+      result.Append("FriendlyName: ").Append(friendlyName).Append("\n");
+      result.Append("IconListType: ").Append("\n").Append(iconList.ToString());
+      result.Append("ServiceListType: ").Append("\n").Append(serviceList.ToString());
+      result.Append("DeviceListType: ").Append("\n").Append(deviceList.ToString());
+
+      return result.ToString();
+    }
+  }
+
+  /// <summary>
   /// The list starts empty, so ToString and foreach never see null unless a null list is assigned.
   /// </summary>
   public class IconListType
@@ -120,6 +177,7 @@ namespace TelveTra.BusinessModel.Entities
     /// <summary>
     /// Named "icon" to match the repeated element name in the schema's icon list.
     /// </summary>
+    [System.Xml.Serialization.XmlElementAttribute("icon")]
     public System.Collections.Generic.List<IconListTypeIcon> icon
     {
       get { return this.iconField; }
@@ -219,6 +277,7 @@ namespace TelveTra.BusinessModel.Entities
       this.serviceField = new System.Collections.Generic.List<ServiceListTypeService>();
     }
 
+    [System.Xml.Serialization.XmlElementAttribute("service")]
     public System.Collections.Generic.List<ServiceListTypeService> service
     {
       get { return this.serviceField; }
@@ -311,6 +370,7 @@ namespace TelveTra.BusinessModel.Entities
       this.deviceField = new System.Collections.Generic.List<DeviceType>();
     }
 
+    [System.Xml.Serialization.XmlElementAttribute("device")]
     public System.Collections.Generic.List<DeviceType> device
     {
       get { return this.deviceField; }

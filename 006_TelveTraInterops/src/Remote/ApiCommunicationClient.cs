@@ -2,6 +2,7 @@ using System;
 using System.IO.Pipes;
 using System.Security.Principal;
 using System.Text;
+using TelveTra.Desktop.Remote;
 
 namespace TelveTra.Interops.Remote
 {
