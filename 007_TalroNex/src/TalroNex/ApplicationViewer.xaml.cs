@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Interop;
 using System.Windows.Input;
-using TalroNex.Properties;
 
 namespace TalroNex
 {

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using TelveTra.DataAccess;
+using TelveTra.Interops;
 using TalroNex.ViewModels;
 
 namespace TalroNex

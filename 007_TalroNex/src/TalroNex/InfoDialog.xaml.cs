@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using TelveTra.DataAccess;
-using TalroNex.Enums;
+using TelveTra.Interops;
 using System;
 using System.Reflection;
 

@@ -12,7 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using TelveTra.BusinessModel.Entities;
-using TelveTra.DataAccess;
+using TelveTra.Interops;
 using TelveTra.Desktop.Remote;
 using TelveTra.Desktop.ViewModels;
 

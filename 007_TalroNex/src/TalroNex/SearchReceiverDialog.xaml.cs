@@ -4,7 +4,7 @@ using TelveTra.Desktop.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using TelveTra.DataAccess;
+using TelveTra.Interops;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows.Input;

@@ -1,5 +1,5 @@
 using TelveTra.BusinessModel.Entities;
-using TalroNex.Utils;
+using TelveTra.Interops;
 using System;
 using System.IO.Pipes;
 using System.Security.Principal;

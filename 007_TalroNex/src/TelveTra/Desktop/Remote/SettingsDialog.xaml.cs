@@ -1,5 +1,5 @@
 using TelveTra.BusinessModel.Entities;
-using TelveTra.DataAccess;
+using TelveTra.Interops;
 using TelveTra.Desktop.ViewModels;
 using TalroNex;
 using System;
@@ -19,7 +19,7 @@ namespace TelveTra.Desktop.Remote
     {
         private ConfigurationService _configService = ConfigurationService.Instance();
         private SettingsViewModel _viewModel;
-        private int _selectedFavouriteIndex;
+        private int _selectedFavouriteIndex = -1;
 
         /// <summary>
         /// The channel list depends on isHDEnabled, so it must be set before FillViewModel runs.
@@ -31,7 +31,22 @@ namespace TelveTra.Desktop.Remote
             _viewModel.IsHDEnabled = isHDEnabled;
             _viewModel.IsStartedByAPI = startedByAPI;
             FillViewModel();
+            FillFavouriteList();
             this.DataContext = _viewModel;
+        }
+
+        /// <summary>
+        /// One item a favourite slot, whose Tag is the 1-based slot; the selected slot stays selected.
+        /// </summary>
+        private void FillFavouriteList()
+        {
+            int selectedIndex = _selectedFavouriteIndex;
+            listFavourites.Items.Clear();
+            for (int slot = 1; slot <= _viewModel.Favourites.Length; slot++)
+            {
+                listFavourites.Items.Add(new ListBoxItem() { Content = slot + ". " + _viewModel.Favourites[slot - 1].Name, Tag = slot });
+            }
+            listFavourites.SelectedIndex = selectedIndex;
         }
 
         /// <summary>
@@ -49,12 +64,12 @@ namespace TelveTra.Desktop.Remote
             {
                 _viewModel.Channels = new System.Collections.ObjectModel.ObservableCollection<Channel>(ChannelFileManager.ReadSDChannels().OrderBy(x => x.Name));
             }
-            _viewModel.Favourites = TalroNex.Utils.ObjectSerializer<Channel[]>.DeserializeObject(_configService.GetConfigValue(ConfigurationService.FAVOURITES));
+            _viewModel.Favourites = ObjectSerializer<Channel[]>.DeserializeObject(_configService.GetConfigValue(ConfigurationService.FAVOURITES));
             ThemeData theme = new ThemeData("Dark", "");
             // int.Parse throws if the stored menu duration or volume is missing or not a number.
             _viewModel.MenuAliveDuration = int.Parse(_configService.GetConfigValue(ConfigurationService.MENU_ALIVE_DURATION));
             _viewModel.Volume = int.Parse(_configService.GetConfigValue(ConfigurationService.VOLUME));
-            _viewModel.SelectedReceiver = TalroNex.Utils.ObjectSerializer<Receiver>.DeserializeObject(_configService.GetConfigValue(ConfigurationService.SELECTED_RECEIVER));
+            _viewModel.SelectedReceiver = ObjectSerializer<Receiver>.DeserializeObject(_configService.GetConfigValue(ConfigurationService.SELECTED_RECEIVER));
             _viewModel.QuickLink = _configService.GetConfigValue(ConfigurationService.QUICK_LINK);
         }
 
@@ -96,8 +111,8 @@ namespace TelveTra.Desktop.Remote
         {
             // The stored favourites are read before they are overwritten, so the change event can
             // carry both the old and the new lists.
-            Channel[] oldFavourites = TalroNex.Utils.ObjectSerializer<Channel[]>.DeserializeObject(_configService.GetConfigValue(ConfigurationService.FAVOURITES));
-            _configService.SetConfigValue(ConfigurationService.FAVOURITES, TalroNex.Utils.ObjectSerializer<Channel[]>.SerializeObject(_viewModel.Favourites));
+            Channel[] oldFavourites = ObjectSerializer<Channel[]>.DeserializeObject(_configService.GetConfigValue(ConfigurationService.FAVOURITES));
+            _configService.SetConfigValue(ConfigurationService.FAVOURITES, ObjectSerializer<Channel[]>.SerializeObject(_viewModel.Favourites));
             _configService.SetConfigValue(ConfigurationService.MENU_ALIVE_DURATION, _viewModel.MenuAliveDuration.ToString());
             _configService.SetConfigValue(ConfigurationService.QUICK_LINK, _viewModel.QuickLink);
             // Equals on arrays compares references. A freshly deserialized array never matches the
@@ -285,6 +300,7 @@ namespace TelveTra.Desktop.Remote
                 Channel[] favouriteList = _viewModel.Favourites;
                 favouriteList[favouriteFrom - 1] = _viewModel.SelectedChannel;
                 _viewModel.Favourites = favouriteList;
+                FillFavouriteList();
             }
         }
 
@@ -297,6 +313,7 @@ namespace TelveTra.Desktop.Remote
                 Channel[] favouriteList = _viewModel.Favourites;
                 favouriteList[_selectedFavouriteIndex] = _viewModel.SelectedChannel;
                 _viewModel.Favourites = favouriteList;
+                FillFavouriteList();
             }
         }
 
