@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml;
 using de.oblavio_ha.config_framework;
 using qcexe_config;
 using qctv_config;
@@ -110,6 +112,30 @@ namespace TelveTra.Tests
             Assert.Equal(Apps(plugin).SelectMany(a => Fields(plugin, a)).Select(Value),
                 Apps(loaded).SelectMany(a => Fields(loaded, a)).Select(Value));
             Assert.Equal(new[] { 2101, 0 }, Links(loaded));
+        }
+
+        [Fact]
+        public void LauncherReadsTheAppsAsTheConfigPluginSavesThem()
+        {
+            var plugin = new QCExe_Config();
+            CPluginListItem app = plugin.CreateChild();
+            Set(plugin, app, "appName", "Editor");
+            Set(plugin, app, "appPath", @"C:\Tools\editor.exe");
+            Set(plugin, app, "appParameter", "/new");
+            Set(plugin, app, "isMetroApp", true);
+            Set(plugin, app, "autostart", true);
+            Link(Fields(plugin, app).Single(f => f is CGridFieldCobject), 2101);
+            byte[] data;
+            plugin.SaveToArray(out data);
+
+            // The client hands each saved app on to the launcher as an "item" element.
+            XmlReader reader = XmlReader.Create(new MemoryStream(data));
+            reader.ReadToFollowing("app");
+            var quadApp = new qcexe_quad.QuadApp();
+            quadApp.readItem(reader);
+
+            Assert.Equal(new object[] { "Editor", @"C:\Tools\editor.exe", "/new", true, true, 2101, true },
+                new object[] { quadApp.Title, quadApp.Path, quadApp.Arguments, quadApp.IsAppId, quadApp.AutoStart, quadApp.TagId, quadApp.Available });
         }
 
         [Fact]
