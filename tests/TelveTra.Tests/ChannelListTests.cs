@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using TelveTra.BusinessModel.Entities;
 using TelveTra.Interops;
 using Xunit;
 
@@ -17,6 +19,14 @@ namespace TelveTra.Tests
             Assert.Equal(all.Where(c => !c.Name.Contains("HD")).Select(c => c.Number), sd.Select(c => c.Number));
             Assert.True(sd.Count >= 10);
             Assert.All(all, c => Assert.StartsWith("?src=", c.Request));
+        }
+
+        [Fact]
+        public void ChannelsOfOneNameAreOneKey()
+        {
+            var channels = new HashSet<Channel>(ChannelFileManager.ReadAllChannels());
+
+            Assert.Contains(new Channel { Number = 99, Name = ChannelFileManager.ReadSDChannels()[0].Name }, channels);
         }
     }
 }

@@ -101,7 +101,7 @@ namespace TelveTra.BusinessModel.Entities
 
     /// <summary>
     /// Equality uses Name alone, so two channels with different numbers but the same name are
-    /// equal. GetHashCode is not overridden to match.
+    /// equal. GetHashCode uses Name alone to match.
     /// </summary>
     public override bool Equals(object obj)
     {
@@ -115,6 +115,11 @@ namespace TelveTra.BusinessModel.Entities
       Channel channel = (Channel)obj;
 
       return channel.Name == this.Name;
+    }
+
+    public override int GetHashCode()
+    {
+      return Name == null ? 0 : Name.GetHashCode();
     }
   }
 }
