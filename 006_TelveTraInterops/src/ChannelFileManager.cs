@@ -27,10 +27,8 @@ namespace TelveTra.Interops
 
         private static Collection<Channel> ReadChannels()
         {
-            // GetCallingAssembly returns the assembly of the caller, so the resource is found only
-            // when that assembly embeds "TelveTra.Interops.Assets.Channels.xml"; otherwise stream
-            // is null and the reader constructor throws.
-            Assembly thisExe = Assembly.GetCallingAssembly();
+            // The list is embedded in this assembly as "TelveTra.Interops.Assets.Channels.xml".
+            Assembly thisExe = typeof(ChannelFileManager).Assembly;
 
             XDocument channelsRoot;
             using (Stream stream = thisExe.GetManifestResourceStream("TelveTra.Interops.Assets.Channels.xml"))

@@ -77,7 +77,16 @@ namespace TelveTra.Interops
 
                 File.WriteAllText(_configFileName,createConfigFileBuilder.ToString());
 
-                CreateInitialConfigurationValues();
+                try
+                {
+                    CreateInitialConfigurationValues();
+                }
+                catch
+                {
+                    // Without its defaults the file goes again, so that the next start writes them.
+                    File.Delete(_configFileName);
+                    throw;
+                }
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using TelveTra.Desktop.Remote;
 using Xunit;
@@ -20,6 +21,27 @@ namespace TelveTra.Tests
             Assert.Equal(313, written);
             stream.Position = 0;
             Assert.Equal(message, new ApiProtocol(stream).ReadString());
+        }
+
+        [Fact]
+        public void PayloadHandedOverInChunksIsReadWhole()
+        {
+            var stream = new MemoryStream();
+            string message = "Favourites::" + new string('x', 300);
+            new ApiProtocol(stream).WriteString(message);
+
+            Assert.Equal(message, new ApiProtocol(new ChunkedStream(stream.ToArray())).ReadString());
+        }
+
+        /// <summary>Hands out at most seven bytes a read, as a pipe may.</summary>
+        class ChunkedStream : MemoryStream
+        {
+            public ChunkedStream(byte[] buffer) : base(buffer) { }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 7));
+            }
         }
 
         [Fact]

@@ -42,14 +42,18 @@ namespace TelveTra.Interops.Remote
             try
             {
                 NamedPipeClientStream pipeStream = CreateConnection();
-                ApiProtocol protocol = new ApiProtocol(pipeStream);
+                try
+                {
+                    ApiProtocol protocol = new ApiProtocol(pipeStream);
 
-                //send setter message
-                message = SETTER_IDENTIFIER + propertyName + KEY_VALUE_SEPARATOR + value;
-                protocol.WriteString(message);
-
-                // Close is skipped if WriteString throws, leaving the pipe to be finalised later.
-                pipeStream.Close();
+                    //send setter message
+                    message = SETTER_IDENTIFIER + propertyName + KEY_VALUE_SEPARATOR + value;
+                    protocol.WriteString(message);
+                }
+                finally
+                {
+                    pipeStream.Close();
+                }
 
             } catch (TimeoutException ex) {
                 throw ex;
@@ -87,9 +91,15 @@ namespace TelveTra.Interops.Remote
         private void SendSimpleCommand(string command)
         {
             NamedPipeClientStream pipeStream = CreateConnection();
-            ApiProtocol protocol = new ApiProtocol(pipeStream);
-            protocol.WriteString(command);
-            pipeStream.Close();
+            try
+            {
+                ApiProtocol protocol = new ApiProtocol(pipeStream);
+                protocol.WriteString(command);
+            }
+            finally
+            {
+                pipeStream.Close();
+            }
         }
 
         /// <summary>
@@ -101,25 +111,31 @@ namespace TelveTra.Interops.Remote
         private string SendComplexCommand(string command, string[] param) {
             String message = null;
             NamedPipeClientStream pipeStream = CreateConnection();
-            ApiProtocol protocol = new ApiProtocol(pipeStream);
+            try
+            {
+                ApiProtocol protocol = new ApiProtocol(pipeStream);
 
-            StringBuilder message_builder = new StringBuilder();
-            message_builder.Append(command).Append(KEY_VALUE_SEPARATOR);
-            foreach (string p in param) {
-                message_builder.Append(p).Append(KEY_VALUE_SEPARATOR);
-            }
-            //remove trailing :: seperator
-            message = message_builder.ToString().Substring(0, message_builder.Length - KEY_VALUE_SEPARATOR.Length);
-            // Length counts characters, not encoded bytes, so this check assumes the protocol
-            // frames strings within a 16-bit length.
-            if (message.Length > UInt16.MaxValue) {
-                throw new NotSupportedException("Message too long for named Pipe: "+message);
-            }
-            protocol.WriteString(message);
+                StringBuilder message_builder = new StringBuilder();
+                message_builder.Append(command).Append(KEY_VALUE_SEPARATOR);
+                foreach (string p in param) {
+                    message_builder.Append(p).Append(KEY_VALUE_SEPARATOR);
+                }
+                //remove trailing :: seperator
+                message = message_builder.ToString().Substring(0, message_builder.Length - KEY_VALUE_SEPARATOR.Length);
+                // Length counts characters, not encoded bytes, so this check assumes the protocol
+                // frames strings within a 16-bit length.
+                if (message.Length > UInt16.MaxValue) {
+                    throw new NotSupportedException("Message too long for named Pipe: "+message);
+                }
+                protocol.WriteString(message);
 
-            //read return value
-            message = protocol.ReadString();
-            pipeStream.Close();
+                //read return value
+                message = protocol.ReadString();
+            }
+            finally
+            {
+                pipeStream.Close();
+            }
             return message;
         }
 
@@ -135,15 +151,21 @@ namespace TelveTra.Interops.Remote
             try
             {
                 NamedPipeClientStream pipeStream = CreateConnection();
-                ApiProtocol protocol = new ApiProtocol(pipeStream);
+                try
+                {
+                    ApiProtocol protocol = new ApiProtocol(pipeStream);
 
-                //send getter message
-                message = GETTER_IDENTIFIER + propertyName;
-                protocol.WriteString(message);
+                    //send getter message
+                    message = GETTER_IDENTIFIER + propertyName;
+                    protocol.WriteString(message);
 
-                //read return message
-                stringvalue = protocol.ReadString();
-                pipeStream.Close();
+                    //read return message
+                    stringvalue = protocol.ReadString();
+                }
+                finally
+                {
+                    pipeStream.Close();
+                }
             }
             catch (TimeoutException ex)
             {

@@ -25,7 +25,13 @@ namespace TelveTra.Desktop.Remote
             length = ioStream.ReadByte() * 256;
             length += ioStream.ReadByte();
             byte[] inBuffer = new byte[length];
-            ioStream.Read(inBuffer, 0, length);
+            // A pipe may hand the payload over in several chunks.
+            int offset = 0;
+            int count;
+            while (offset < length && (count = ioStream.Read(inBuffer, offset, length - offset)) > 0)
+            {
+                offset += count;
+            }
 
             return streamEncoding.GetString(inBuffer);
         }
