@@ -115,10 +115,20 @@ namespace TalroNex
 
 
         /// <summary>
-        /// Maps each clickable thumb container to the main window title it was created for; the
-        /// title is the only link back to the window when it is picked.
+        /// Maps each clickable thumb container to the main window title it was created for, shown
+        /// as its label.
         /// </summary>
         private Dictionary<StackPanel, String> processNameDictionary = new Dictionary<StackPanel, String>();
+
+        /// <summary>
+        /// Maps each thumb container to the window it shows, brought forward when it is picked.
+        /// </summary>
+        private Dictionary<StackPanel, IntPtr> windowHandleDictionary = new Dictionary<StackPanel, IntPtr>();
+
+        /// <summary>
+        /// The registered thumbnails, unregistered when the viewer closes.
+        /// </summary>
+        private List<IntPtr> thumbnailHandles = new List<IntPtr>();
 
         #region Constructor
 
@@ -161,7 +171,8 @@ namespace TalroNex
             var desiredWidth = _parentWindowWidth * ratio;
 
             // calculate the amount of thumbnails on a row.
-            var rowThumbCount = (int)(desiredWidth / (THUMB_MARGIN_X * 2 + THUMB_WIDTH));
+            // A parent too narrow for one thumb still gets one a row.
+            var rowThumbCount = Math.Max(1, (int)(desiredWidth / (THUMB_MARGIN_X * 2 + THUMB_WIDTH)));
 
             // calculate row count              
             var rowCount = uniqueProcesses.Count / rowThumbCount + 1;
@@ -205,10 +216,11 @@ namespace TalroNex
                 // The returned error code is not checked; a failed registration is caught only by
                 // the zero-handle test in UpdateThumb.
                 DwmRegisterThumbnail(uiHandle, windowsHandle, out thumbnailHandle);
+                thumbnailHandles.Add(thumbnailHandle);
 
                 // The container is added even when registration fails, so the clickable slot grid
                 // stays aligned with the counters.
-                CreateThumbContainer(taskTitle, thumbPanel);
+                CreateThumbContainer(taskTitle, windowsHandle, thumbPanel);
 
                 UpdateThumb(thumbnailHandle, rowThumbCounter, colThumbCounter, paddingLeft);
 
@@ -353,8 +365,9 @@ namespace TalroNex
         /// Creates container objects for thumbnails. These objects also aceept mouse button events
         /// </summary>
         /// <param name="processName"></param>
+        /// <param name="windowHandle"></param>
         /// <param name="rowPanel"></param>
-        private void CreateThumbContainer(String processName, WrapPanel rowPanel)
+        private void CreateThumbContainer(String processName, IntPtr windowHandle, WrapPanel rowPanel)
         {
             StackPanel panel = new StackPanel();
             panel.Height = THUMB_HEIGHT + THUMB_MARGIN_Y * 2;
@@ -369,6 +382,7 @@ namespace TalroNex
             // Add throws on a duplicate key, but every panel here is new, so repeated titles are
             // allowed.
             processNameDictionary.Add(panel, processName);
+            windowHandleDictionary.Add(panel, windowHandle);
             rowPanel.Children.Add(panel);
         }
 
@@ -381,9 +395,8 @@ namespace TalroNex
         {
             StackPanel panel = (StackPanel)sender;
             String taskTitle = processNameDictionary[panel];
-            // The window is found again by its exact title, not by the stored handle; if the title
-            // changed or several windows share it, another window or none is found.
-            int windowHandle = FindWindow(null, taskTitle);
+            // The window is the one the thumb was made for, whatever its title is now.
+            int windowHandle = windowHandleDictionary[panel].ToInt32();
             SetForegroundWindow(windowHandle);
 
             this.Close();
@@ -402,6 +415,17 @@ namespace TalroNex
 
         #endregion
 
+
+        /// <summary>
+        /// Releases the thumbnails registered when the viewer was loaded.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            foreach (IntPtr thumbnail in thumbnailHandles)
+            {
+                DwmUnregisterThumbnail(thumbnail);
+            }
+        }
 
         private List<Process> GetProcessList()
         {

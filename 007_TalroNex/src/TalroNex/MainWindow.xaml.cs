@@ -470,20 +470,20 @@ namespace TalroNex
         }
 
         /// <summary>
-        /// System.Timers.Timer raises Elapsed on a thread-pool thread, so the popup is closed
-        /// through the application dispatcher.
+        /// System.Timers.Timer raises Elapsed on a thread-pool thread, so the timer is stopped and
+        /// the popup is closed through the application dispatcher, where the timer is started and
+        /// reset too.
         /// </summary>
         private void TimerIntervalElapsed(object sender, object e)
         {
             _log.Debug("Menu alive time elapsed, close menu");
 
-            // Close menu after interval
-            StopTimer();
-
             // Invoke blocks the timer thread until the UI thread has closed the menu.
             System.Windows.Application.Current.Dispatcher.Invoke(
                 (Action)(() =>
                     {
+                        // Close menu after interval
+                        StopTimer();
                         tvMenu.IsOpen = false;
                     })
                 );

@@ -248,6 +248,8 @@ namespace TalroNex
             if (_worker != null && _worker.IsBusy)
             {
                 _worker.Dispose();
+                // A cleared field ends the search loop in worker_DoWork.
+                _worker = null;
             }
             this.Close();
         }

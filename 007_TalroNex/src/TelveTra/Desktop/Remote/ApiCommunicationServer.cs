@@ -43,47 +43,58 @@ namespace TelveTra.Desktop.Remote
         private void ResolveCommand(IAsyncResult iar)
         {
             ApiProtocol protocol = new ApiProtocol(_pipeServer);
-            // Ends the asynchronous wait before any read; the protocol object only wraps the
-            // stream, so creating it first is harmless.
-            _pipeServer.EndWaitForConnection(iar);
-            string command = protocol.ReadString();
-            // Prefix matching means any command beginning with "Get" lands here, e.g. "GetVolume".
-            // Only getters write a reply; every other command gets none.
-            if (command.StartsWith(ApiCommunicationServer.GETTER_IDENTIFIER))
+            try
             {
-                protocol.WriteString(GetApplicationProperty(command));
-            }
-            else if (command.StartsWith(ApiCommunicationServer.SETTER_IDENTIFIER))
-            {
-                // A setter arrives as "SetVolume::40": splitting on "::" gives key "SetVolume" and
-                // value "40". Empty pieces are dropped, so "SetVolume::" yields one entry and is
-                // ignored.
-                String[] keyValue = command.Split(ApiCommunicationServer.KEY_VALUE_SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
-                if (keyValue.Length > 1)
+                // Ends the asynchronous wait before any read; the protocol object only wraps the
+                // stream, so creating it first is harmless.
+                _pipeServer.EndWaitForConnection(iar);
+                string command = protocol.ReadString();
+                // Prefix matching means any command beginning with "Get" lands here, e.g. "GetVolume".
+                // Only getters write a reply; every other command gets none.
+                if (command.StartsWith(ApiCommunicationServer.GETTER_IDENTIFIER))
                 {
-                    String key = keyValue[0];
-                    String value = keyValue[1];
-                    SetApplicationProperty(key, value);
+                    protocol.WriteString(GetApplicationProperty(command));
+                }
+                else if (command.StartsWith(ApiCommunicationServer.SETTER_IDENTIFIER))
+                {
+                    // A setter arrives as "SetVolume::40": splitting on "::" gives key "SetVolume" and
+                    // value "40". Empty pieces are dropped, so "SetVolume::" yields one entry and is
+                    // ignored.
+                    String[] keyValue = command.Split(ApiCommunicationServer.KEY_VALUE_SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
+                    if (keyValue.Length > 1)
+                    {
+                        String key = keyValue[0];
+                        String value = keyValue[1];
+                        SetApplicationProperty(key, value);
+                    }
+                }
+                else if(command.StartsWith(ApiCommunicationServer.MUTE_IDENTIFIER))
+                {
+                    Mute();
+                }
+                else if(command.StartsWith(ApiCommunicationServer.UNMUTE_IDENTIFIER))
+                {
+                    UnMute();
+                }
+                else if (command.StartsWith(ApiCommunicationServer.SHOW_IDENTIFIER))
+                {
+                    Show();
                 }
             }
-            else if(command.StartsWith(ApiCommunicationServer.MUTE_IDENTIFIER))
+            catch (Exception ex)
             {
-                Mute();
+                // A client that leaves early or a failing read or write ends this command only.
+                _log.Error("Pipe command failed", ex);
             }
-            else if(command.StartsWith(ApiCommunicationServer.UNMUTE_IDENTIFIER))
+            finally
             {
-                UnMute();
+                // Each connection is used for exactly one command; closing and recreating the pipe is
+                // what lets the next client connect.
+                _pipeServer.Close();
+                _pipeServer = null;
+                _pipeServer = new NamedPipeServerStream(ApiCommunicationServer.PIPE_NAME, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                _pipeServer.BeginWaitForConnection(ResolveCommand, _pipeServer);
             }
-            else if (command.StartsWith(ApiCommunicationServer.SHOW_IDENTIFIER))
-            {
-                Show();
-            }
-            // Each connection is used for exactly one command; closing and recreating the pipe is
-            // what lets the next client connect.
-            _pipeServer.Close();
-            _pipeServer = null;
-            _pipeServer = new NamedPipeServerStream(ApiCommunicationServer.PIPE_NAME, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-            _pipeServer.BeginWaitForConnection(ResolveCommand, _pipeServer);
         }
 
         private string GetApplicationProperty(string command)

@@ -49,10 +49,16 @@ namespace TelveTra.Desktop.Remote
                     Append(oldValue).Append(VALUE_SEPARATOR).
                     Append(newValue);
 
-                protocol.WriteString(stringBuilder.ToString());
-                // Closing right after the write ends the message; the receiver treats one
-                // connection as one event.
-                clientStream.Close();
+                try
+                {
+                    protocol.WriteString(stringBuilder.ToString());
+                }
+                finally
+                {
+                    // Closing right after the write ends the message; the receiver treats one
+                    // connection as one event.
+                    clientStream.Close();
+                }
             }
         }
 
@@ -70,8 +76,14 @@ namespace TelveTra.Desktop.Remote
                     Append(ObjectSerializer<Channel>.SerializeObject(oldValue)).Append(VALUE_SEPARATOR).
                     Append(ObjectSerializer<Channel>.SerializeObject(newValue));
 
-                protocol.WriteString(stringBuilder.ToString());
-                clientStream.Close();
+                try
+                {
+                    protocol.WriteString(stringBuilder.ToString());
+                }
+                finally
+                {
+                    clientStream.Close();
+                }
             }
         }
 
@@ -89,8 +101,14 @@ namespace TelveTra.Desktop.Remote
                     Append(ObjectSerializer<Channel[]>.SerializeObject(oldValue)).Append(VALUE_SEPARATOR).
                     Append(ObjectSerializer<Channel[]>.SerializeObject(newValue));
 
-                protocol.WriteString(stringBuilder.ToString());
-                clientStream.Close();
+                try
+                {
+                    protocol.WriteString(stringBuilder.ToString());
+                }
+                finally
+                {
+                    clientStream.Close();
+                }
             }
         }
 
@@ -120,8 +138,14 @@ namespace TelveTra.Desktop.Remote
                 stringBuilder.Append(EVENT_IDENTIFIER).Append(VALUE_SEPARATOR).
                     Append(eventIdentifier);
 
-                protocol.WriteString(stringBuilder.ToString());
-                clientStream.Close();
+                try
+                {
+                    protocol.WriteString(stringBuilder.ToString());
+                }
+                finally
+                {
+                    clientStream.Close();
+                }
             }
         }
 

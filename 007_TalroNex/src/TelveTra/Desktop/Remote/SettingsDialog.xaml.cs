@@ -115,9 +115,8 @@ namespace TelveTra.Desktop.Remote
             _configService.SetConfigValue(ConfigurationService.FAVOURITES, ObjectSerializer<Channel[]>.SerializeObject(_viewModel.Favourites));
             _configService.SetConfigValue(ConfigurationService.MENU_ALIVE_DURATION, _viewModel.MenuAliveDuration.ToString());
             _configService.SetConfigValue(ConfigurationService.QUICK_LINK, _viewModel.QuickLink);
-            // Equals on arrays compares references. A freshly deserialized array never matches the
-            // view model's, so the event fires on every save while a publisher exists.
-            if (!oldFavourites.Equals(_viewModel.Favourites))
+            // The lists are compared channel by channel; with none stored before, they differ.
+            if (oldFavourites == null || !oldFavourites.SequenceEqual(_viewModel.Favourites))
             {
                 if (MainWindow.EventPublisher != null)
                 {
