@@ -367,12 +367,13 @@ namespace qctv_config
                         }
                     }
                     // If an exception is thrown earlier, this line is skipped and the catch below
-                    // discards the error. The settings read before the failure stay applied, and
+                    // reports the error. The settings read before the failure stay applied, and
                     // the rest keep their previous values.
                     reader.Close();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Console.WriteLine("LoadFromArray() " + ex.Message);
                 }
             }
         }

@@ -161,7 +161,10 @@ public class QCExe_Config : IPlugin
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("LoadFromArray() " + ex.Message);
+                }
 
             }
         }
