@@ -102,10 +102,13 @@ public class QCExe_Config : IPlugin
                                             _hide_communicator = false;
                                         }
 
-                                        // A missing port attribute converts to 0. Text that is not
-                                        // a number throws, and the catch below ends loading, so
-                                        // the rest of the file is not read.
-                                        _communicator_port = Convert.ToInt32(reader.GetAttribute("communicator_port"));
+                                        // A missing port attribute keeps the current port. Text
+                                        // that is not a number throws, and the catch below ends
+                                        // loading, so the rest of the file is not read.
+                                        if (reader.GetAttribute("communicator_port") != null)
+                                        {
+                                            _communicator_port = Convert.ToInt32(reader.GetAttribute("communicator_port"));
+                                        }
                                         break;
                                     case "app":
                                         // The constructor takes an id from the shared counter, so
