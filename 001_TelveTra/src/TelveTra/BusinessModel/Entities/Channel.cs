@@ -105,5 +105,11 @@ namespace TelveTra.BusinessModel.Entities
             }
             return result;
         }
+
+        // Name alone, as in Equals.
+        public override int GetHashCode()
+        {
+            return Name == null ? 0 : Name.GetHashCode();
+        }
     }
 }

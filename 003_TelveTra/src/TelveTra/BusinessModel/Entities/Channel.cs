@@ -131,6 +131,12 @@ namespace TelveTra.BusinessModel.Entities
                 }
             }
         }
+
+        // Name alone, as in Equals.
+        public override int GetHashCode()
+        {
+            return Name == null ? 0 : Name.GetHashCode();
+        }
         #endregion
     }
 }
