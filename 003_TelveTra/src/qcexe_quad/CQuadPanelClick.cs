@@ -70,6 +70,7 @@ namespace qcexe_quad
 					socketMetro = new Socket (AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 					byte_herz = Encoding.ASCII.GetBytes (s_metro);
 					socketMetro.SendTo (byte_herz, localIpep);
+					socketMetro.Close ();
 				}
 				// send to communicater ********************			
 				
@@ -107,14 +108,12 @@ namespace qcexe_quad
 
 				System.Diagnostics.Process startProc;
 				Process[] procs;
-				string[] filename_spliced;
 				
 				startProc = new Process();
-				// Only the text before the first dot names the process to look for, so
-				// "my.tool.exe" searches for "my" and any running process of that name counts as
-				// already open.
-				filename_spliced = Regex.Split (file.Name, @"\.");
-				procs = Process.GetProcessesByName(filename_spliced[0]);					
+				// The file name without its extension names the process to look for, so
+				// "my.tool.exe" searches for "my.tool" and any running process of that name counts
+				// as already open.
+				procs = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(file.Name));
 
 				// With no match a new instance starts in the program's own folder; otherwise the
 				// first match found is brought forward instead of starting a second copy.

@@ -81,6 +81,7 @@ namespace qcexe_quad
         private bool m_panelFlag;
         private int m_panelValue;
         private System.Timers.Timer m_checkTimer;
+        private bool m_halted;
 
         [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
         public static extern bool SetForegroundWindow(IntPtr hWnd);
@@ -125,6 +126,7 @@ namespace qcexe_quad
         public void onHaltPlugin()
         {
             // m_checkTimer is created only in run(), so run must have been called before halting.
+            m_halted = true;
             var checkTimer = m_checkTimer;
             checkTimer.Stop();
 
@@ -308,6 +310,7 @@ namespace qcexe_quad
                 m_grid.Columns = 2;
                 m_grid.Rows = 3;
                 m_grid.SetValue(Canvas.TopProperty, Convert.ToDouble(m_gridTop));
+                m_grid.SetValue(Canvas.LeftProperty, Convert.ToDouble(m_gridLeft));
                 m_grid.HorizontalAlignment = HorizontalAlignment.Center;
                 m_grid.VerticalAlignment = VerticalAlignment.Center;
                 m_panelManager.setGrid(ref m_grid);
@@ -326,7 +329,8 @@ namespace qcexe_quad
 
                 // The check timer is one-shot (AutoReset false) and onCheckApps restarts it in
                 // finally. A refresh every 10 s therefore never overlaps the previous one, and it
-                // keeps running even after an error.
+                // keeps running even after an error, until the plugin halts or the demo ends.
+                m_halted = false;
                 m_checkTimer = new System.Timers.Timer(10000);
                 m_checkTimer.AutoReset = false;
                 m_checkTimer.Elapsed += new ElapsedEventHandler(onCheckApps);
@@ -908,7 +912,11 @@ namespace qcexe_quad
             }
             finally
             {
-                m_checkTimer.Start();
+                // A halt or the end of the demo during this check keeps the timer stopped.
+                if (!m_halted && !m_demoStopped)
+                {
+                    m_checkTimer.Start();
+                }
             }
         }
 

@@ -249,12 +249,6 @@ namespace TelveTra.BusinessModel.Entities
     public override string ToString()
     {
       StringBuilder result = new StringBuilder();
-      // Field and property values are both written, so each value appears twice in the output.
-      result.Append("MimetypeField: ").Append(mimetypeField).Append("\n");
-      result.Append("WidthField: ").Append(widthField).Append("\n");
-      result.Append("HeightField: ").Append(heightField).Append("\n");
-      result.Append("DepthField: ").Append(depthField).Append("\n");
-      result.Append("UrlField: ").Append(urlField).Append("\n");
       result.Append("Mimetype: ").Append(mimetype).Append("\n");
       result.Append("Width: ").Append(width).Append("\n");
       result.Append("Height: ").Append(height).Append("\n");

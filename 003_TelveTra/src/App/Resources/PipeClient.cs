@@ -41,13 +41,18 @@ namespace App.Resources
             try
             {
                 NamedPipeClientStream pipe = CreateClient();
+                try
+                {
+                    streamReader = new TextStreamCodec(pipe);
 
-                streamReader = new TextStreamCodec(pipe);
-
-                // The message is framed as prefix, text, separator, message, joined with nothing
-                // in between. The server must split on the same separator.
-                streamReader.WriteString(MESSAGE_PREFIX + text + SEPERATOR + message);
-                pipe.Close();
+                    // The message is framed as prefix, text, separator, message, joined with nothing
+                    // in between. The server must split on the same separator.
+                    streamReader.WriteString(MESSAGE_PREFIX + text + SEPERATOR + message);
+                }
+                finally
+                {
+                    pipe.Close();
+                }
             }
             catch (TimeoutException ex)
             {
@@ -80,11 +85,16 @@ namespace App.Resources
             TextStreamCodec streamReader = null;
 
             streamPipe = CreateClient();
+            try
+            {
+                streamReader = new TextStreamCodec(streamPipe);
 
-            streamReader = new TextStreamCodec(streamPipe);
-
-            streamReader.WriteString(text);
-            streamPipe.Close();
+                streamReader.WriteString(text);
+            }
+            finally
+            {
+                streamPipe.Close();
+            }
         }
 
         private string SendReceiveMessage(string message, string[] arg)
@@ -92,30 +102,37 @@ namespace App.Resources
             string messageRequest = null;
 
             NamedPipeClientStream pipe = CreateClient();
-            TextStreamCodec streamReader = new TextStreamCodec(pipe);
-            StringBuilder requestBuilder = new StringBuilder();
-
-            requestBuilder.Append(message).Append(SEPERATOR);
-            foreach (string text in arg)
+            try
             {
-                requestBuilder.Append(text).Append(SEPERATOR);
+                TextStreamCodec streamReader = new TextStreamCodec(pipe);
+                StringBuilder requestBuilder = new StringBuilder();
+
+                requestBuilder.Append(message).Append(SEPERATOR);
+                foreach (string text in arg)
+                {
+                    requestBuilder.Append(text).Append(SEPERATOR);
+                }
+
+                // The trailing separator is removed whole.
+                string request = requestBuilder.ToString()
+                                               .Substring(0, requestBuilder.Length - SEPERATOR.Length);
+
+                // Requests over 4096 characters are rejected before anything is written; the
+                // connection already open is closed below.
+                if (request.Length > 4096)
+                {
+                    throw new NotSupportedException("Pipe Request > 4096 characters: " + request);
+                }
+
+                streamReader.WriteString(request);
+                // This blocks until the server writes a reply. The order is write, then read, and the
+                // server must follow the same order.
+                messageRequest = streamReader.ReadString();
             }
-
-            string request = requestBuilder.ToString()
-                                           .Substring(0, requestBuilder.Length - 1);
-
-            // Requests over 4096 characters are rejected before anything is written, although the
-            // connection is already open at this point.
-            if (request.Length > 4096)
+            finally
             {
-                throw new NotSupportedException("Pipe Request > 4096 characters: " + request);
+                pipe.Close();
             }
-
-            streamReader.WriteString(request);
-            // This blocks until the server writes a reply. The order is write, then read, and the
-            // server must follow the same order.
-            messageRequest = streamReader.ReadString();
-            pipe.Close();
 
             string response = messageRequest;
 
@@ -129,13 +146,19 @@ namespace App.Resources
             try
             {
                 NamedPipeClientStream pipe = CreateClient();
-                // The query type follows the prefix directly, with no separator.
-                string request = QUERY_PREFIX + type;
-                TextStreamCodec streamReader = new TextStreamCodec(pipe);
+                try
+                {
+                    // The query type follows the prefix directly, with no separator.
+                    string request = QUERY_PREFIX + type;
+                    TextStreamCodec streamReader = new TextStreamCodec(pipe);
 
-                streamReader.WriteString(request);
-                message = streamReader.ReadString();
-                pipe.Close();
+                    streamReader.WriteString(request);
+                    message = streamReader.ReadString();
+                }
+                finally
+                {
+                    pipe.Close();
+                }
             }
             catch (TimeoutException ex)
             {

@@ -19,8 +19,19 @@ namespace App.Resources
             // The two-byte length prefix is read high byte first, matching the order WriteString
             // uses.
             int length = this.stream.ReadByte() * IntTable.kk(17) + this.stream.ReadByte();
+            // A stream that has ended gives no length, and no string.
+            if (length < 0)
+            {
+                return null;
+            }
             byte[] buffer = new byte[length];
-            this.stream.Read(buffer, IntTable.kk(8), length);
+            // A pipe may hand the text over in several chunks.
+            int offset = IntTable.kk(8);
+            int count;
+            while (offset < length && (count = this.stream.Read(buffer, offset, length - offset)) > 0)
+            {
+                offset += count;
+            }
             return this.encoding.GetString(buffer);
         }
 

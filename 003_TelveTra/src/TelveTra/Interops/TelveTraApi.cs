@@ -32,7 +32,7 @@ namespace TelveTra.Interops
 		private static readonly String KEY_VALUE_SEPARATOR = ":";
 		private static readonly String OPTION_SEPARATOR = ";";
 		private static readonly String APPLICATION_DIRECTORY = "SolteVex/telvetra";
-		private static readonly String LOGO_DIRECTORY = "SolteVex/telvetra/logos";
+		private static readonly String LOGO_DIRECTORY = "logos";
 		private static readonly String FOLDER_SEPARATOR = "/";
 
 		private PipeClient _apiClient;
@@ -128,8 +128,10 @@ namespace TelveTra.Interops
 				if (IsTVApplicationInstalled())
 				{
 					String installLocation;
-					RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey("");
-					installLocation = uninstallKey.GetValue("InstallLocation").ToString();
+					using (RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey(""))
+					{
+						installLocation = uninstallKey.GetValue("InstallLocation").ToString();
+					}
 					return installLocation;
 				}
 				return null;
@@ -141,6 +143,7 @@ namespace TelveTra.Interops
 			RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey("");
 			if (uninstallKey != null)
 			{
+				uninstallKey.Close();
 				return true;
 			}
 			else
@@ -178,7 +181,7 @@ namespace TelveTra.Interops
 		{
 			Console.WriteLine("echo TelveTraApi");
 
-			if (IsProcessStarted())
+			if (!IsTVApplicationInstalled())
 				throw new InvalidOperationException("It seems that kn TV isn't installed on this computer");
 			_startupOptions = new Dictionary<string, string>();
 			_eventServer = new ApiEventServer();

@@ -60,11 +60,6 @@ namespace TelveTra.BusinessModel.Entities
             output.Append("height: ").Append(m_Height).Append("\r\n");
             output.Append("depth: ").Append(m_Depth).Append("\r\n");
             output.Append("URL: ").Append(m_Url).Append("\r\n");
-            output.Append("Mimetype: ").Append(mimetype).Append("\r\n");
-            output.Append("Width: ").Append(width).Append("\r\n");
-            output.Append("Height: ").Append(height).Append("\r\n");
-            output.Append("Depth: ").Append(depth).Append("\r\n");
-            output.Append("url: ").Append(url).Append("\r\n");
             return output.ToString();
         }
    }

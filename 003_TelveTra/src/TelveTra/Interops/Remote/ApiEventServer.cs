@@ -47,100 +47,108 @@ namespace TelveTra.Interops.Remote
             // this.pipeServer before the field is replaced further down.
             TextStreamCodec reader = new TextStreamCodec(this.pipeServer);
             NamedPipeServerStream pipe = this.pipeServer;
-            // EndWaitForConnection must finish before any read; reading an unconnected pipe fails.
-            pipe.EndWaitForConnection(ar);
-            string s = reader.ReadString();
-            if (s != null && s.StartsWith(messagePrefix))
+            try
             {
-                string[] strArray = s.Split(separators, StringSplitOptions.RemoveEmptyEntries);
-                // Field 0 is the prefixed header and field 1 the event key; a message with no key
-                // raises nothing. RemoveEmptyEntries drops empty fields, so an empty value shifts
-                // the later fields down by one.
-                string key = strArray.Length > 1 ? strArray[1] : null;
-                if (key != null)
+                // EndWaitForConnection must finish before any read; reading an unconnected pipe fails.
+                pipe.EndWaitForConnection(ar);
+                string s = reader.ReadString();
+                if (s != null && s.StartsWith(messagePrefix))
                 {
-                    int num;
-                    // The lookup table is built lazily on the first keyed message and shared by
-                    // all instances through the static field.
-                    if (eventCodes == null)
+                    string[] strArray = s.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+                    // Field 0 is the prefixed header and field 1 the event key; a message with no key
+                    // raises nothing. RemoveEmptyEntries drops empty fields, so an empty value shifts
+                    // the later fields down by one.
+                    string key = strArray.Length > 1 ? strArray[1] : null;
+                    if (key != null)
                     {
-                        Dictionary<string, int> dictionary = new Dictionary<string, int>(6) {
-                            { 
-                                ResourceStrings.LookupString(16656),
-                                0
-                            },
-                            { 
-                                ResourceStrings.LookupString(16675),
-                                1
-                            },
-                            { 
-                                ResourceStrings.LookupString(16698),
-                                2
-                            },
-                            { 
-                                ResourceStrings.LookupString(17117),
-                                3
-                            },
-                            { 
-                                ResourceStrings.LookupString(17120),
-                                4
-                            },
-                            { 
-                                ResourceStrings.LookupString(17141),
-                                5
-                            }
-                        };
-                        eventCodes = dictionary;
-                    }
-                    // Unknown keys are ignored and the loop simply waits for the next client.
-                    if (eventCodes.TryGetValue(key, out num))
-                    {
-                        switch (num)
+                        int num;
+                        // The lookup table is built lazily on the first keyed message and shared by
+                        // all instances through the static field.
+                        if (eventCodes == null)
                         {
-                            case 0:
-                                {
-                                    int oldVolume;
-                                    int newVolume;
-                                    // Volume needs four fields, for example header, key, "10",
-                                    // "15" giving old 10 and new 15; a non-numeric value drops the
-                                    // message.
-                                    if (strArray.Length > 3 && int.TryParse(strArray[2], out oldVolume) && int.TryParse(strArray[3], out newVolume))
+                            Dictionary<string, int> dictionary = new Dictionary<string, int>(6) {
+                                { 
+                                    ResourceStrings.LookupString(16656),
+                                    0
+                                },
+                                { 
+                                    ResourceStrings.LookupString(16675),
+                                    1
+                                },
+                                { 
+                                    ResourceStrings.LookupString(16698),
+                                    2
+                                },
+                                { 
+                                    ResourceStrings.LookupString(17117),
+                                    3
+                                },
+                                { 
+                                    ResourceStrings.LookupString(17120),
+                                    4
+                                },
+                                { 
+                                    ResourceStrings.LookupString(17141),
+                                    5
+                                }
+                            };
+                            eventCodes = dictionary;
+                        }
+                        // Unknown keys are ignored and the loop simply waits for the next client.
+                        if (eventCodes.TryGetValue(key, out num))
+                        {
+                            switch (num)
+                            {
+                                case 0:
                                     {
-                                        this.OnVolumeChanged(new VolumeChangedEventArgs(oldVolume, newVolume));
+                                        int oldVolume;
+                                        int newVolume;
+                                        // Volume needs four fields, for example header, key, "10",
+                                        // "15" giving old 10 and new 15; a non-numeric value drops the
+                                        // message.
+                                        if (strArray.Length > 3 && int.TryParse(strArray[2], out oldVolume) && int.TryParse(strArray[3], out newVolume))
+                                        {
+                                            this.OnVolumeChanged(new VolumeChangedEventArgs(oldVolume, newVolume));
+                                        }
                                     }
-                                }
-                                break;
+                                    break;
 
-                            case 1:
-                                // Favourites and channel messages carry the old and new values as
-                                // XML in fields 2 and 3, always old first.
-                                if (strArray.Length > 3)
-                                {
-                                    this.OnFavouritesChanged(new FavouritesChangedEventArgs(XmlConverter<Channel[]>.Deserialize(strArray[2]), XmlConverter<Channel[]>.Deserialize(strArray[3])));
-                                }
-                                break;
+                                case 1:
+                                    // Favourites and channel messages carry the old and new values as
+                                    // XML in fields 2 and 3, always old first.
+                                    if (strArray.Length > 3)
+                                    {
+                                        this.OnFavouritesChanged(new FavouritesChangedEventArgs(XmlConverter<Channel[]>.Deserialize(strArray[2]), XmlConverter<Channel[]>.Deserialize(strArray[3])));
+                                    }
+                                    break;
 
-                            case 2:
-                                if (strArray.Length > 3)
-                                {
-                                    this.OnCurrentChannelChanged(new CurrentChannelChangedEventArgs(XmlConverter<Channel>.Deserialize(strArray[2]), XmlConverter<Channel>.Deserialize(strArray[3])));
-                                }
-                                break;
+                                case 2:
+                                    if (strArray.Length > 3)
+                                    {
+                                        this.OnCurrentChannelChanged(new CurrentChannelChangedEventArgs(XmlConverter<Channel>.Deserialize(strArray[2]), XmlConverter<Channel>.Deserialize(strArray[3])));
+                                    }
+                                    break;
 
-                            case 3:
-                                this.OnMuted();
-                                break;
+                                case 3:
+                                    this.OnMuted();
+                                    break;
 
-                            case 4:
-                                this.OnUnMuted();
-                                break;
+                                case 4:
+                                    this.OnUnMuted();
+                                    break;
 
-                            case 5:
-                                this.OnApplicationStarted();
-                                break;
+                                case 5:
+                                    this.OnApplicationStarted();
+                                    break;
+                            }
                         }
                     }
                 }
+            }
+            catch (Exception)
+            {
+                // A client that leaves early or sends a message that can't be read is dropped
+                // like an unknown key, and the pipe below waits for the next one.
             }
             // The instance is closed and replaced after every message because a server stream that
             // has connected cannot wait for a second client; without this no further messages
