@@ -103,17 +103,20 @@ namespace App.Resources
             try
             {
                 NamedPipeClientStream pipe = Connect();
-
-                reader = new PipeMessageReader(pipe);
-                // Composes "prefix + name + separator + value"; a name containing Separator would
-                // shift where the service splits the pair.
-                message = CommandPrefix + name + Separator + value;
-                // The command is written without reading a reply, so the caller cannot tell
-                // whether the service acted on it.
-                reader.ke(message);
-                // The pipe is closed only on success; if the write throws, it stays open until
-                // collected.
-                pipe.Close();
+                try
+                {
+                    reader = new PipeMessageReader(pipe);
+                    // Composes "prefix + name + separator + value"; a name containing Separator would
+                    // shift where the service splits the pair.
+                    message = CommandPrefix + name + Separator + value;
+                    // The command is written without reading a reply, so the caller cannot tell
+                    // whether the service acted on it.
+                    reader.ke(message);
+                }
+                finally
+                {
+                    pipe.Close();
+                }
             }
             catch (TimeoutException ex)
             {
@@ -146,11 +149,15 @@ namespace App.Resources
             PipeMessageReader reader = default(PipeMessageReader);
 
             pipe = Connect();
-
-            reader = new PipeMessageReader(pipe);
-            reader.ke(cmd);
-
-            pipe.Close();
+            try
+            {
+                reader = new PipeMessageReader(pipe);
+                reader.ke(cmd);
+            }
+            finally
+            {
+                pipe.Close();
+            }
         }
 
         private string Request(string cmd, string[] opts)
@@ -163,33 +170,37 @@ namespace App.Resources
             int index = 0;
 
             pipe = Connect();
-            reader = new PipeMessageReader(pipe);
-            builder = new StringBuilder();
-
-            builder.Append(cmd).Append(Separator);
-            for (; index < opts.Length; index++)
+            try
             {
-                builder.Append(opts[index]).Append(Separator);
+                reader = new PipeMessageReader(pipe);
+                builder = new StringBuilder();
+
+                builder.Append(cmd).Append(Separator);
+                for (; index < opts.Length; index++)
+                {
+                    builder.Append(opts[index]).Append(Separator);
+                }
+
+                // Drops the trailing Separator added by the loop, whatever its length. With no
+                // opts, "cmd|" becomes "cmd".
+                string message = builder.ToString().Substring(0, builder.Length - Separator.Length);
+
+                // A message longer than the limit is refused before anything is written; the pipe
+                // already connected is closed below.
+                if (message.Length > BitMask.kl(32))
+                {
+                    throw new NotSupportedException(StringTable.Lookup(4276) + message);
+                }
+
+                reader.ke(message);
+                // Blocks until the service writes a reply on the same connection; the write must come
+                // first or both sides wait.
+                response = reader.ke();
             }
-
-            // Drops the last character, which is the trailing Separator added by the loop; this
-            // only removes it cleanly while Separator is one character long. With no opts, "cmd|"
-            // becomes "cmd".
-            string message = builder.ToString().Substring(0, builder.Length - 1);
-
-            // A message longer than the limit is refused before anything is written, so the pipe
-            // is left connected but unused.
-            if (message.Length > BitMask.kl(32))
+            finally
             {
-                throw new NotSupportedException(StringTable.Lookup(4276) + message);
+                pipe.Close();
             }
-
-            reader.ke(message);
-            // Blocks until the service writes a reply on the same connection; the write must come
-            // first or both sides wait.
-            response = reader.ke();
-
-            pipe.Close();
 
             return response;
         }
@@ -204,14 +215,19 @@ namespace App.Resources
             try
             {
                 NamedPipeClientStream pipe = Connect();
+                try
+                {
+                    reader = new PipeMessageReader(pipe);
+                    reader.ke(message);
 
-                reader = new PipeMessageReader(pipe);
-                reader.ke(message);
+                    string response = reader.ke();
 
-                string response = reader.ke();
-                pipe.Close();
-
-                return response;
+                    return response;
+                }
+                finally
+                {
+                    pipe.Close();
+                }
             }
             catch (TimeoutException ex)
             {

@@ -135,11 +135,17 @@ namespace TelveTra.Interops
                         case true:
                             // Reads the key's default (unnamed) value, which holds the install
                             // folder.
-                            result = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\PEARICH AUDIO-VISUAL\QCTV Pro").GetValue("").ToString();
+                            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\PEARICH AUDIO-VISUAL\QCTV Pro"))
+                            {
+                                result = key.GetValue("").ToString();
+                            }
                             break;
 
                         case false:
-                            result = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\PEARICH AUDIO-VISUAL\QCTV Pro").GetValue("").ToString();
+                            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\PEARICH AUDIO-VISUAL\QCTV Pro"))
+                            {
+                                result = key.GetValue("").ToString();
+                            }
                             break;
                     }
 
@@ -169,6 +175,10 @@ namespace TelveTra.Interops
             // Installed means only that the registry key exists; the executable itself is not
             // checked.
             bool result = key != null;
+            if (result)
+            {
+                key.Close();
+            }
 
             return result;
         }

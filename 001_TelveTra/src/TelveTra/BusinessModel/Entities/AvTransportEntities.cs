@@ -100,11 +100,6 @@ namespace TelveTra.BusinessModel.Entities
             sb.Append("height: ").Append(heightValue).Append("\r\n");
             sb.Append("depth: ").Append(depthValue).Append("\r\n");
             sb.Append("url: ").Append(urlValue).Append("\r\n");
-            sb.Append("Mimetype: ").Append(mimetype).Append("\r\n");
-            sb.Append("width: ").Append(width).Append("\r\n");
-            sb.Append("height: ").Append(height).Append("\r\n");
-            sb.Append("depth: ").Append(depth).Append("\r\n");
-            sb.Append("url: ").Append(url).Append("\r\n");
 
             string infos = sb.ToString();
             return infos;

@@ -31,7 +31,7 @@ namespace TelveTra.BusinessModel.Entities
             // Throws if SpecVersion or DeviceType is null, for example when the document lacks
             // those elements.
             sb.Append("{\"specVersion\"").Append(":").Append(SpecVersion.ToString());
-            sb.Append(",\"DeviceType\"").Append(":").Append(this.DeviceType.ToString());
+            sb.Append(",\"DeviceType\"").Append(":").Append(this.DeviceType.ToString()).Append("}");
             return sb.ToString();
         }
         #endregion
@@ -80,8 +80,8 @@ namespace TelveTra.BusinessModel.Entities
         {
 
             StringBuilder sb = new StringBuilder();
-            sb.Append("{\"major\"").Append(major).Append(":");
-            sb.Append(",\"minor\"").Append(minor).Append(":");
+            sb.Append("{\"major\"").Append(":").Append(major);
+            sb.Append(",\"minor\"").Append(":").Append(minor).Append("}");
 
             return sb.ToString();
         }
