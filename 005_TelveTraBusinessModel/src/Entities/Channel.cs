@@ -79,8 +79,7 @@ namespace TelveTra.BusinessModel.Entities
 
         // Image.FromFile keeps the file open until the returned image is disposed, and each get
         // loads a new image.
-        Image messageImage = Image.FromFile(sb.ToString());
-        return messageImage;
+        return Image.FromFile(sb.ToString());
       }
     }
 

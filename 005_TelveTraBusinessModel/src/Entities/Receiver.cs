@@ -7,13 +7,13 @@ namespace TelveTra.BusinessModel.Entities
   /// </summary>
   public class Receiver
   {
-    private string _iPAddress;
+    private string _ipAddress;
     private Device _device;
 
     public string IPAddress
     {
-      get { return _iPAddress; }
-      set { _iPAddress = value; }
+      get { return _ipAddress; }
+      set { _ipAddress = value; }
     }
 
     public Device Device
