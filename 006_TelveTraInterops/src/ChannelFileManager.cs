@@ -28,10 +28,10 @@ namespace TelveTra.Interops
         private static Collection<Channel> ReadChannels()
         {
             // The list is embedded in this assembly as "TelveTra.Interops.Assets.Channels.xml".
-            Assembly thisExe = typeof(ChannelFileManager).Assembly;
+            Assembly thisAssembly = typeof(ChannelFileManager).Assembly;
 
             XDocument channelsRoot;
-            using (Stream stream = thisExe.GetManifestResourceStream("TelveTra.Interops.Assets.Channels.xml"))
+            using (Stream stream = thisAssembly.GetManifestResourceStream("TelveTra.Interops.Assets.Channels.xml"))
             using (var reader = new StreamReader(stream))
             {
                 channelsRoot = XDocument.Load(reader);
@@ -47,7 +47,7 @@ namespace TelveTra.Interops
                                    Request = (string)query.Element("Request")
                                };
                 // ToList runs the query inside the using block, before the stream is disposed.
-                return new Collection<Channel>(channels.Cast<Channel>().ToList());
+                return new Collection<Channel>(channels.ToList());
             }
         }
     }

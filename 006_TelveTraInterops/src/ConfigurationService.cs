@@ -60,7 +60,7 @@ namespace TelveTra.Interops
 
             // Example path: "<ApplicationData>\TelveTra\AppConfig.config"; both constants carry
             // their leading backslash.
-            _configFileName = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) +APPLICATION_DIRECTORY+ CONFIG_FILENAME;
+            _configFileName = folderPath + CONFIG_FILENAME;
 
             // Defaults are written only when the file is missing; an existing file with missing
             // keys is left as is, and GetConfigValue returns "" for those keys.

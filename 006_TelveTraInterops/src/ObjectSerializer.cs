@@ -41,9 +41,7 @@ namespace TelveTra.Interops
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
             using (var r = new StringReader(xml))
             {
-                object target = xmlSerializer.Deserialize(r);
-                T t = (T)target;
-                return t;
+                return (T)xmlSerializer.Deserialize(r);
             }
         }
     }

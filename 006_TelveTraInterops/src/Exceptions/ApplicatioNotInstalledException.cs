@@ -10,7 +10,6 @@ namespace TelveTra.Interops.Exceptions
     {
         public ApplicatioNotInstalledException()
         {
-            ;
         }
     }
 }

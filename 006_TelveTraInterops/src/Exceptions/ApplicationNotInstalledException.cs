@@ -9,12 +9,10 @@ namespace TelveTra.Interops.Exceptions
     {
         public ApplicationNotInstalledException()
         {
-            ;
         }
 
         public ApplicationNotInstalledException(string message):base(message)
         {
-            ;
         } 
     }
 }

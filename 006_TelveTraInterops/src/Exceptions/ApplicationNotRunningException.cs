@@ -9,12 +9,10 @@ namespace TelveTra.Interops.Exceptions
     {
         public ApplicationNotRunningException()
         {
-            ;
         }
 
         public ApplicationNotRunningException(string message):base(message)
         {
-            ;
         }
     }
 }

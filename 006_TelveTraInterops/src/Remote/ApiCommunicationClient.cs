@@ -115,13 +115,13 @@ namespace TelveTra.Interops.Remote
             {
                 ApiProtocol protocol = new ApiProtocol(pipeStream);
 
-                StringBuilder message_builder = new StringBuilder();
-                message_builder.Append(command).Append(KEY_VALUE_SEPARATOR);
+                StringBuilder messageBuilder = new StringBuilder();
+                messageBuilder.Append(command).Append(KEY_VALUE_SEPARATOR);
                 foreach (string p in param) {
-                    message_builder.Append(p).Append(KEY_VALUE_SEPARATOR);
+                    messageBuilder.Append(p).Append(KEY_VALUE_SEPARATOR);
                 }
                 //remove trailing :: seperator
-                message = message_builder.ToString().Substring(0, message_builder.Length - KEY_VALUE_SEPARATOR.Length);
+                message = messageBuilder.ToString().Substring(0, messageBuilder.Length - KEY_VALUE_SEPARATOR.Length);
                 // Length counts characters, not encoded bytes, so this check assumes the protocol
                 // frames strings within a 16-bit length.
                 if (message.Length > UInt16.MaxValue) {
