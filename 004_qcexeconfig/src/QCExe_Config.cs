@@ -41,7 +41,7 @@ public class QCExe_Config : IPlugin
             set { _communicator_port = value; }
         }
 
-        public void Init(string _defaultLang, XmlReader _configXml, de.oblavio_ha.config_framework.CPluginImageManager _pim)
+        public void Init(string _defaultLang, XmlReader _configXml, CPluginImageManager _pim)
         {
         }
 
@@ -180,40 +180,40 @@ public class QCExe_Config : IPlugin
         public void SaveToArray(out byte[] _data)
         {
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
-            XmlWriter _writer = XmlWriter.Create(ms);
+            XmlWriter writer = XmlWriter.Create(ms);
             try
             {
-                _writer.WriteStartElement("project");
+                writer.WriteStartElement("project");
 
-                _writer.WriteStartElement("config");
-                    _writer.WriteAttributeString("licence_key", _licence_key);
-                    _writer.WriteAttributeString("debug", _debug.ToString());
-                    _writer.WriteAttributeString("hide_taskbar", _hide_taskbar.ToString());
-                    _writer.WriteAttributeString("hide_communicator", _hide_communicator.ToString());
+                writer.WriteStartElement("config");
+                    writer.WriteAttributeString("licence_key", _licence_key);
+                    writer.WriteAttributeString("debug", _debug.ToString());
+                    writer.WriteAttributeString("hide_taskbar", _hide_taskbar.ToString());
+                    writer.WriteAttributeString("hide_communicator", _hide_communicator.ToString());
                     // bool.ToString() writes "True" or "False", the only spellings LoadFromArray
                     // accepts.
-                    _writer.WriteAttributeString("communicator_port", communicator_port.ToString());
-                _writer.WriteEndElement();
+                    writer.WriteAttributeString("communicator_port", communicator_port.ToString());
+                writer.WriteEndElement();
 
                 foreach (CApp a in appList)
                 {
-                    _writer.WriteStartElement("app");
-                        _writer.WriteAttributeString("id", a.id.ToString());
-                        _writer.WriteAttributeString("app_name", a.appName);
-                        _writer.WriteAttributeString("app_path", a.appPath);
-                        _writer.WriteAttributeString("app_parameter", a.appParameter);
-                        _writer.WriteAttributeString("is_metro_app", a.isMetroApp.ToString());
-                        _writer.WriteAttributeString("autostart", a.autostart.ToString());
+                    writer.WriteStartElement("app");
+                        writer.WriteAttributeString("id", a.id.ToString());
+                        writer.WriteAttributeString("app_name", a.appName);
+                        writer.WriteAttributeString("app_path", a.appPath);
+                        writer.WriteAttributeString("app_parameter", a.appParameter);
+                        writer.WriteAttributeString("is_metro_app", a.isMetroApp.ToString());
+                        writer.WriteAttributeString("autostart", a.autostart.ToString());
                         // The ID of the linked start trigger is written; LoadFromArray restores
                         // the link by this ID.
-                        _writer.WriteAttributeString("start_id", a.ko_start.ID.ToString());
-                    _writer.WriteEndElement();
+                        writer.WriteAttributeString("start_id", a.ko_start.ID.ToString());
+                    writer.WriteEndElement();
                 }
 
-                _writer.WriteEndElement();
+                writer.WriteEndElement();
 
-                _writer.Flush();
-                _writer.Close();
+                writer.Flush();
+                writer.Close();
 
                 _data = ms.ToArray();
             }
@@ -224,7 +224,7 @@ public class QCExe_Config : IPlugin
             }
         }
 
-        public void GetLinks(ref List<de.oblavio_ha.config_framework.CPluginLink> _lst)
+        public void GetLinks(ref List<CPluginLink> _lst)
         {
             foreach (CApp a in appList)
             {
@@ -302,11 +302,11 @@ public class QCExe_Config : IPlugin
             {
                 // Removing and inserting again moves the app one place toward the front. The first
                 // app stays where it is.
-                int a = appList.IndexOf(target);
-                if (a > 0)
+                int index = appList.IndexOf(target);
+                if (index > 0)
                 {
                     appList.Remove(target);
-                    appList.Insert((a - 1), target);
+                    appList.Insert(index - 1, target);
                 }
             }
         }
@@ -314,15 +314,15 @@ public class QCExe_Config : IPlugin
         public void MoveChildDown(CPluginListItem _child)
         {
             CApp target = _child.Tag as CApp;
-            if (appList.Contains((target)))
+            if (appList.Contains(target))
             {
-                int a = appList.IndexOf(target);
+                int index = appList.IndexOf(target);
                 // The last app stays where it is. After Remove the list is one shorter, so
-                // inserting at a+1 puts the app just after its former next neighbour.
-                if ((a + 1) < appList.Count)
+                // inserting at index+1 puts the app just after its former next neighbour.
+                if (index + 1 < appList.Count)
                 {
                     appList.Remove(target);
-                    appList.Insert((a + 1), target);
+                    appList.Insert(index + 1, target);
                 }
             }
         }
