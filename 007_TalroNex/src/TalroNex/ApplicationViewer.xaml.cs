@@ -48,7 +48,7 @@ namespace TalroNex
         private double _parentWindowWidth;
         private double _parentWindowHeight;
         private double _parentWindowLeft;
-        private double _parentWinowTop;
+        private double _parentWindowTop;
 
  
         #region Interop and Winapi members
@@ -118,7 +118,7 @@ namespace TalroNex
         /// Maps each clickable thumb container to the main window title it was created for, shown
         /// as its label.
         /// </summary>
-        private Dictionary<StackPanel, String> processNameDictionary = new Dictionary<StackPanel, String>();
+        private Dictionary<StackPanel, String> windowTitleDictionary = new Dictionary<StackPanel, String>();
 
         /// <summary>
         /// Maps each thumb container to the window it shows, brought forward when it is picked.
@@ -141,7 +141,7 @@ namespace TalroNex
             _parentWindowWidth = width;
 
             _parentWindowLeft = left;
-            _parentWinowTop = top;
+            _parentWindowTop = top;
 
             this.InitializeComponent();
         }
@@ -165,8 +165,6 @@ namespace TalroNex
             // thumbs per row.
             const double ratio = 0.6;
 
-            Process processObj = Process.GetCurrentProcess();
-
             // take parent width * 0.6 to get desired proportions
             var desiredWidth = _parentWindowWidth * ratio;
 
@@ -178,7 +176,7 @@ namespace TalroNex
             var rowCount = uniqueProcesses.Count / rowThumbCount + 1;
 
             // calculate desired height
-            var desiredHeight = HEADER_HEIGHT + (THUMB_HEIGHT + 2 * THUMB_MARGIN_Y) * (uniqueProcesses.Count / rowThumbCount + 1);
+            var desiredHeight = HEADER_HEIGHT + (THUMB_HEIGHT + 2 * THUMB_MARGIN_Y) * rowCount;
 
             // calculate the left padding needed to center the blocks to mainPanel
             var paddingLeft = (int)(desiredWidth - (rowThumbCount * ((THUMB_WIDTH + THUMB_MARGIN_X * 2)))) / 2;
@@ -191,7 +189,7 @@ namespace TalroNex
             this.Left = _parentWindowLeft + (_parentWindowWidth - this.Width) / 2;
             // Centres the viewer over the parent; a viewer larger than the parent gets a negative
             // offset and extends past it.
-            this.Top = _parentWinowTop + (_parentWindowHeight - this.Height) / 2;
+            this.Top = _parentWindowTop + (_parentWindowHeight - this.Height) / 2;
 
             int rowThumbCounter = 0;
             int colThumbCounter = 0;
@@ -207,7 +205,6 @@ namespace TalroNex
             {
                 string taskTitle = process.MainWindowTitle;
 
-                int handle = process.Id;
                 IntPtr windowsHandle = process.MainWindowHandle;
 
                 // The DWM thumbnail is drawn onto this window's own HWND, so the handle must
@@ -262,7 +259,7 @@ namespace TalroNex
 
                 dskThumbProps.fVisible = true;
                 dskThumbProps.dwFlags = DWM_TNP_VISIBLE | DWM_TNP_RECTDESTINATION | DWM_TNP_OPACITY;
-                dskThumbProps.opacity = (byte)255;
+                dskThumbProps.opacity = 255;
 
                 // Slot start plus one margin: for column 1 with a 30 px pad, 30 + 150 + 3*15 =
                 // 225.
@@ -364,10 +361,10 @@ namespace TalroNex
         /// <summary>
         /// Creates container objects for thumbnails. These objects also aceept mouse button events
         /// </summary>
-        /// <param name="processName"></param>
+        /// <param name="windowTitle"></param>
         /// <param name="windowHandle"></param>
         /// <param name="rowPanel"></param>
-        private void CreateThumbContainer(String processName, IntPtr windowHandle, WrapPanel rowPanel)
+        private void CreateThumbContainer(String windowTitle, IntPtr windowHandle, WrapPanel rowPanel)
         {
             StackPanel panel = new StackPanel();
             panel.Height = THUMB_HEIGHT + THUMB_MARGIN_Y * 2;
@@ -381,7 +378,7 @@ namespace TalroNex
 
             // Add throws on a duplicate key, but every panel here is new, so repeated titles are
             // allowed.
-            processNameDictionary.Add(panel, processName);
+            windowTitleDictionary.Add(panel, windowTitle);
             windowHandleDictionary.Add(panel, windowHandle);
             rowPanel.Children.Add(panel);
         }
@@ -394,7 +391,6 @@ namespace TalroNex
         void panel_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             StackPanel panel = (StackPanel)sender;
-            String taskTitle = processNameDictionary[panel];
             // The window is the one the thumb was made for, whatever its title is now.
             int windowHandle = windowHandleDictionary[panel].ToInt32();
             SetForegroundWindow(windowHandle);
@@ -410,7 +406,7 @@ namespace TalroNex
         void panel_MouseEnter(object sender, MouseEventArgs e)
         {
             StackPanel panel = (StackPanel)sender;
-            lblTitle.Text = processNameDictionary[panel];
+            lblTitle.Text = windowTitleDictionary[panel];
         }
 
         #endregion

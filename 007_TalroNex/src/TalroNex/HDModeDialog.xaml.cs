@@ -42,7 +42,7 @@ namespace TalroNex
             // Capturing the touch keeps TouchUp coming to this button even when the finger slides
             // off it.
             FrameworkElement el = sender as FrameworkElement; if (el == null) return; el.CaptureTouch(e.TouchDevice);
-            e.Handled = true; return;
+            e.Handled = true;
         }
 
         private void btnSave_TouchUp(object sender, TouchEventArgs e)
@@ -59,7 +59,7 @@ namespace TalroNex
             // The capture is released on every TouchUp, inside or outside the button, so later
             // touches are not held.
             el.ReleaseTouchCapture(e.TouchDevice);
-            e.Handled = true; return;
+            e.Handled = true;
         }
 
         private void Save()
@@ -78,7 +78,7 @@ namespace TalroNex
         private void btnClose_TouchDown(object sender, TouchEventArgs e)
         {
             FrameworkElement el = sender as FrameworkElement; if (el == null) return; el.CaptureTouch(e.TouchDevice);
-            e.Handled = true; return;
+            e.Handled = true;
         }
 
         private void btnClose_TouchUp(object sender, TouchEventArgs e)
@@ -91,7 +91,7 @@ namespace TalroNex
                 Close();
             }
             el.ReleaseTouchCapture(e.TouchDevice);
-            e.Handled = true; return;
+            e.Handled = true;
         }
 
     }

@@ -97,7 +97,7 @@ namespace TalroNex
             DataContext = _viewModel;
 
             // Start timer to catch click event for flyout menu
-            _clickWaitTimer = new DispatcherTimer(new TimeSpan(0, 0, 0, 0, 500), DispatcherPriority.Background, new EventHandler(mouseWaitTimer_Tick), Dispatcher.CurrentDispatcher);
+            _clickWaitTimer = new DispatcherTimer(new TimeSpan(0, 0, 0, 0, 500), DispatcherPriority.Background, new EventHandler(clickWaitTimer_Tick), Dispatcher.CurrentDispatcher);
             _clickWaitTimer.Stop();
 
             _appViewerVisible = false;
@@ -145,8 +145,8 @@ namespace TalroNex
             } while (protocolDetectionResult == ProtocolDetectionService.StreamProtocol.NotAvailable);
 
             // Start player 
-            MainWindow._log.Debug("Start player");
-            MainWindow._log.Debug("Url: " + new Uri(_protocol + _viewModel.StreamUrl));
+            _log.Debug("Start player");
+            _log.Debug("Url: " + new Uri(_protocol + _viewModel.StreamUrl));
 
             // Passing true closes the menu and stops its timer after the first channel starts.
             ChangeChannel(_viewModel.CurrentChannel, true);
@@ -672,7 +672,7 @@ namespace TalroNex
             // Select next channel
             var channel = _viewModel.FindNextChannel();
             _log.Debug("Change to channel " + channel.Name);
-            ChangeChannel(_viewModel.FindNextChannel(), false);
+            ChangeChannel(channel, false);
         }
 
         private void btnAppViewer_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -806,7 +806,7 @@ namespace TalroNex
         /// This runs 500 ms after a single click that was not followed by a double click. It
         /// toggles the flyout menu and always closes an open application viewer.
         /// </summary>
-        private void mouseWaitTimer_Tick(object sender, EventArgs e)
+        private void clickWaitTimer_Tick(object sender, EventArgs e)
         {
             _clickWaitTimer.Stop();
 

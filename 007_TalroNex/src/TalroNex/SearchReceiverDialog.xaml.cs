@@ -218,9 +218,9 @@ namespace TalroNex
             if (lstDevices.SelectedValue != null)
             {
                 _log.Debug("Device chosen and added to application properties");
-                ConfigurationService db = ConfigurationService.Instance();
-                db.SetConfigValue(ConfigurationService.SELECTED_RECEIVER, ObjectSerializer<Receiver>.SerializeObject((Receiver)lstDevices.SelectedValue));
-                db.SetConfigValue(ConfigurationService.STREAM_SERVER_IP, ((Receiver)(lstDevices.SelectedValue)).IPAddress);
+                ConfigurationService configService = ConfigurationService.Instance();
+                configService.SetConfigValue(ConfigurationService.SELECTED_RECEIVER, ObjectSerializer<Receiver>.SerializeObject((Receiver)lstDevices.SelectedValue));
+                configService.SetConfigValue(ConfigurationService.STREAM_SERVER_IP, ((Receiver)(lstDevices.SelectedValue)).IPAddress);
             }
             _ipChosen = true;
             this.Close();

@@ -32,7 +32,7 @@ namespace TelveTra.Desktop.Remote
             _apiBridge = apiBridge;
             // A single instance (maxNumberOfServerInstances 1) means a second client cannot
             // connect until this one has been handled and the pipe recreated.
-            _pipeServer = new NamedPipeServerStream(ApiCommunicationServer.PIPE_NAME, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+            _pipeServer = new NamedPipeServerStream(PIPE_NAME, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
             _pipeServer.BeginWaitForConnection(ResolveCommand, _pipeServer);
         }
 
@@ -51,16 +51,16 @@ namespace TelveTra.Desktop.Remote
                 string command = protocol.ReadString();
                 // Prefix matching means any command beginning with "Get" lands here, e.g. "GetVolume".
                 // Only getters write a reply; every other command gets none.
-                if (command.StartsWith(ApiCommunicationServer.GETTER_IDENTIFIER))
+                if (command.StartsWith(GETTER_IDENTIFIER))
                 {
                     protocol.WriteString(GetApplicationProperty(command));
                 }
-                else if (command.StartsWith(ApiCommunicationServer.SETTER_IDENTIFIER))
+                else if (command.StartsWith(SETTER_IDENTIFIER))
                 {
                     // A setter arrives as "SetVolume::40": splitting on "::" gives key "SetVolume" and
                     // value "40". Empty pieces are dropped, so "SetVolume::" yields one entry and is
                     // ignored.
-                    String[] keyValue = command.Split(ApiCommunicationServer.KEY_VALUE_SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
+                    String[] keyValue = command.Split(KEY_VALUE_SEPARATOR, StringSplitOptions.RemoveEmptyEntries);
                     if (keyValue.Length > 1)
                     {
                         String key = keyValue[0];
@@ -68,15 +68,15 @@ namespace TelveTra.Desktop.Remote
                         SetApplicationProperty(key, value);
                     }
                 }
-                else if(command.StartsWith(ApiCommunicationServer.MUTE_IDENTIFIER))
+                else if(command.StartsWith(MUTE_IDENTIFIER))
                 {
                     Mute();
                 }
-                else if(command.StartsWith(ApiCommunicationServer.UNMUTE_IDENTIFIER))
+                else if(command.StartsWith(UNMUTE_IDENTIFIER))
                 {
                     UnMute();
                 }
-                else if (command.StartsWith(ApiCommunicationServer.SHOW_IDENTIFIER))
+                else if (command.StartsWith(SHOW_IDENTIFIER))
                 {
                     Show();
                 }
@@ -91,8 +91,7 @@ namespace TelveTra.Desktop.Remote
                 // Each connection is used for exactly one command; closing and recreating the pipe is
                 // what lets the next client connect.
                 _pipeServer.Close();
-                _pipeServer = null;
-                _pipeServer = new NamedPipeServerStream(ApiCommunicationServer.PIPE_NAME, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                _pipeServer = new NamedPipeServerStream(PIPE_NAME, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                 _pipeServer.BeginWaitForConnection(ResolveCommand, _pipeServer);
             }
         }
@@ -100,9 +99,9 @@ namespace TelveTra.Desktop.Remote
         private string GetApplicationProperty(string command)
         {
             string output = "";
-            // Strips the three-character "Get" prefix, e.g. "GetFavourites" becomes "Favourites".
+            // Strips the "Get" prefix, e.g. "GetFavourites" becomes "Favourites".
             // Unknown names return an empty string.
-            string property = command.Substring(3);
+            string property = command.Substring(GETTER_IDENTIFIER.Length);
             
             switch(property)
             {
@@ -132,7 +131,7 @@ namespace TelveTra.Desktop.Remote
         {
             // Strips the "Set" prefix. SupportedChannels and Receiver are read-only here: their
             // names fall through without effect.
-            string property = command.Substring(3);
+            string property = command.Substring(SETTER_IDENTIFIER.Length);
 
             switch (property)
             {

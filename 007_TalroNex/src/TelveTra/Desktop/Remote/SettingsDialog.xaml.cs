@@ -65,7 +65,6 @@ namespace TelveTra.Desktop.Remote
                 _viewModel.Channels = new System.Collections.ObjectModel.ObservableCollection<Channel>(ChannelFileManager.ReadSDChannels().OrderBy(x => x.Name));
             }
             _viewModel.Favourites = ObjectSerializer<Channel[]>.DeserializeObject(_configService.GetConfigValue(ConfigurationService.FAVOURITES));
-            ThemeData theme = new ThemeData("Dark", "");
             // int.Parse throws if the stored menu duration or volume is missing or not a number.
             _viewModel.MenuAliveDuration = int.Parse(_configService.GetConfigValue(ConfigurationService.MENU_ALIVE_DURATION));
             _viewModel.Volume = int.Parse(_configService.GetConfigValue(ConfigurationService.VOLUME));
@@ -128,7 +127,7 @@ namespace TelveTra.Desktop.Remote
 
         private void btnBrowse_Click(object sender, RoutedEventArgs e)
         {
-            SelectExecuteableFile();
+            SelectExecutableFile();
         }
 
         private void btnBrowse_TouchDown(object sender, TouchEventArgs e)
@@ -154,13 +153,13 @@ namespace TelveTra.Desktop.Remote
             Rect b = new Rect(new Point(0, 0), s.RenderSize);
             if (b.Contains(tp.Position))
             {
-                SelectExecuteableFile();
+                SelectExecutableFile();
             }
             s.ReleaseTouchCapture(e.TouchDevice);
             e.Handled = true;
         }
 
-        private void SelectExecuteableFile()
+        private void SelectExecutableFile()
         {
             OpenFileDialog fileDialog = new OpenFileDialog();
             fileDialog.DefaultExt = ".exe";
@@ -295,9 +294,9 @@ namespace TelveTra.Desktop.Remote
         {
             if (_viewModel.SelectedChannel != null)
             {
-                int favouriteFrom = int.Parse(btn.Content.ToString());
+                int favouriteSlot = int.Parse(btn.Content.ToString());
                 Channel[] favouriteList = _viewModel.Favourites;
-                favouriteList[favouriteFrom - 1] = _viewModel.SelectedChannel;
+                favouriteList[favouriteSlot - 1] = _viewModel.SelectedChannel;
                 _viewModel.Favourites = favouriteList;
                 FillFavouriteList();
             }
