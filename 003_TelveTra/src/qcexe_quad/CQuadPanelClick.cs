@@ -56,21 +56,21 @@ namespace qcexe_quad
 				// send to communicater *********************************************
 				if (hide_communicator)
 				{
-					byte[] byte_herz;
+					byte[] messageBytes;
 					System.Net.IPAddress receiver;
 					System.Net.IPEndPoint localIpep;
-					String s_metro;
-					System.Net.Sockets.Socket socketMetro;
+					String message;
+					System.Net.Sockets.Socket socket;
 					
 					// The helper receives the plain ASCII text "hide" as one UDP datagram on the
 					// loopback address at the configured port.
-					s_metro = "hide";
+					message = "hide";
 					receiver = IPAddress.Parse ("127.0.0.1");
 					localIpep = new IPEndPoint (receiver, communicator_port); 
-					socketMetro = new Socket (AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-					byte_herz = Encoding.ASCII.GetBytes (s_metro);
-					socketMetro.SendTo (byte_herz, localIpep);
-					socketMetro.Close ();
+					socket = new Socket (AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+					messageBytes = Encoding.ASCII.GetBytes (message);
+					socket.SendTo (messageBytes, localIpep);
+					socket.Close ();
 				}
 				// send to communicater ********************			
 				

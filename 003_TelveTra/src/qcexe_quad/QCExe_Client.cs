@@ -127,8 +127,7 @@ namespace qcexe_quad
         {
             // m_checkTimer is created only in run(), so run must have been called before halting.
             m_halted = true;
-            var checkTimer = m_checkTimer;
-            checkTimer.Stop();
+            m_checkTimer.Stop();
 
             if (m_hideTaskbar)
             {
@@ -241,7 +240,7 @@ namespace qcexe_quad
 
         public void onProjectData(byte[] _data)
         {
-            System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new System.IO.MemoryStream(_data));
+            XmlReader reader = XmlReader.Create(new MemoryStream(_data));
 
             reader.MoveToContent();
 
@@ -305,7 +304,7 @@ namespace qcexe_quad
             {
                 m_display = _display;
 
-                m_grid.Height = (double)m_gridHeight;
+                m_grid.Height = m_gridHeight;
                 m_grid.Width = m_gridWidth;
                 m_grid.Columns = 2;
                 m_grid.Rows = 3;
