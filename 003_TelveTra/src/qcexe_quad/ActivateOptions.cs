@@ -1,37 +1,27 @@
 namespace qcexe_quad
 {
-    using System.Media;
-    using System.Net.NetworkInformation;
-    using System.Timers;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Threading;
-
-    using HSA = hsclient_main.HSA_API;
-    using Taskbar = GAG.WindowsTools.Taskbar.Taskbar;
-
     /// <summary>
-    /// Options for activating qcexe
+    /// Options for activating a store app through ApplicationActivationManager
     /// </summary>
     public enum ActivateOptions
     {
         /// <summary>
-        /// Nothing is specified, get settings locally
+        /// No option
         /// </summary>
         None = 0,
 
         /// <summary>
-        /// Watch the Analyte/vial change, if it changees run another QC
+        /// Activate the app for design mode
         /// </summary>
         DesignMode = 1,
 
         /// <summary>
-        /// Hide the error UI
+        /// Show no error UI when the app fails to activate
         /// </summary>
         NoErrorUI = 2,
 
         /// <summary>
-        /// Dont show the run-window
+        /// Show no splash screen for the app
         /// </summary>
         NoSplashScreen = 4
         }
