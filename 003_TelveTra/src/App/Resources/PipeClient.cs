@@ -10,9 +10,9 @@ namespace App.Resources
     /// </summary>
     internal class PipeClient
     {
-        private static readonly string portAdress;
+        private static readonly string pipeName;
 
-        private static readonly string SEPERATOR;
+        private static readonly string SEPARATOR;
         private static readonly string QUERY_PREFIX;
         private static readonly string MESSAGE_PREFIX;
         private static readonly string SEND_START_MESSAGE;
@@ -21,9 +21,9 @@ namespace App.Resources
 
         static PipeClient()
         {
-            portAdress = "pea-knx-tv-server";
+            pipeName = "pea-knx-tv-server";
             SEND_START_MESSAGE = "pea-knx-tv_schedule_message";
-            SEPERATOR = "pea-knx-tv-sep";
+            SEPARATOR = "pea-knx-tv-sep";
             MESSAGE_PREFIX = "tv-client-message";
             SEND_RESET_MESSAGE = "pea-knx-tv_restart_message";
             QUERY_PREFIX = "tv-client-query";
@@ -36,18 +36,18 @@ namespace App.Resources
 
         public void SendMessage(string text, string message)
         {
-            TextStreamCodec streamReader = null;
+            TextStreamCodec codec = null;
 
             try
             {
                 NamedPipeClientStream pipe = CreateClient();
                 try
                 {
-                    streamReader = new TextStreamCodec(pipe);
+                    codec = new TextStreamCodec(pipe);
 
                     // The message is framed as prefix, text, separator, message, joined with nothing
                     // in between. The server must split on the same separator.
-                    streamReader.WriteString(MESSAGE_PREFIX + text + SEPERATOR + message);
+                    codec.WriteString(MESSAGE_PREFIX + text + SEPARATOR + message);
                 }
                 finally
                 {
@@ -82,14 +82,14 @@ namespace App.Resources
         private void SendMessage(string text)
         {
             NamedPipeClientStream streamPipe = default(NamedPipeClientStream);
-            TextStreamCodec streamReader = null;
+            TextStreamCodec codec = null;
 
             streamPipe = CreateClient();
             try
             {
-                streamReader = new TextStreamCodec(streamPipe);
+                codec = new TextStreamCodec(streamPipe);
 
-                streamReader.WriteString(text);
+                codec.WriteString(text);
             }
             finally
             {
@@ -104,18 +104,18 @@ namespace App.Resources
             NamedPipeClientStream pipe = CreateClient();
             try
             {
-                TextStreamCodec streamReader = new TextStreamCodec(pipe);
+                TextStreamCodec codec = new TextStreamCodec(pipe);
                 StringBuilder requestBuilder = new StringBuilder();
 
-                requestBuilder.Append(message).Append(SEPERATOR);
+                requestBuilder.Append(message).Append(SEPARATOR);
                 foreach (string text in arg)
                 {
-                    requestBuilder.Append(text).Append(SEPERATOR);
+                    requestBuilder.Append(text).Append(SEPARATOR);
                 }
 
                 // The trailing separator is removed whole.
                 string request = requestBuilder.ToString()
-                                               .Substring(0, requestBuilder.Length - SEPERATOR.Length);
+                                               .Substring(0, requestBuilder.Length - SEPARATOR.Length);
 
                 // Requests over 4096 characters are rejected before anything is written; the
                 // connection already open is closed below.
@@ -124,19 +124,17 @@ namespace App.Resources
                     throw new NotSupportedException("Pipe Request > 4096 characters: " + request);
                 }
 
-                streamReader.WriteString(request);
+                codec.WriteString(request);
                 // This blocks until the server writes a reply. The order is write, then read, and the
                 // server must follow the same order.
-                messageRequest = streamReader.ReadString();
+                messageRequest = codec.ReadString();
             }
             finally
             {
                 pipe.Close();
             }
 
-            string response = messageRequest;
-
-            return response;
+            return messageRequest;
         }
 
         public string QueryValue(string type)
@@ -150,10 +148,10 @@ namespace App.Resources
                 {
                     // The query type follows the prefix directly, with no separator.
                     string request = QUERY_PREFIX + type;
-                    TextStreamCodec streamReader = new TextStreamCodec(pipe);
+                    TextStreamCodec codec = new TextStreamCodec(pipe);
 
-                    streamReader.WriteString(request);
-                    message = streamReader.ReadString();
+                    codec.WriteString(request);
+                    message = codec.ReadString();
                 }
                 finally
                 {
@@ -165,9 +163,7 @@ namespace App.Resources
                 throw ex;
             }
 
-            string response = message;
-
-            return response;
+            return message;
         }
 
         private NamedPipeClientStream CreateClient()
@@ -179,7 +175,7 @@ namespace App.Resources
                 // "." targets the local machine. Impersonation lets the server act with this
                 // client's identity.
                 pipe = new NamedPipeClientStream(".",
-                                                 portAdress,
+                                                 pipeName,
                                                  PipeDirection.InOut,
                                                  PipeOptions.None,
                                                  System.Security.Principal.TokenImpersonationLevel.Impersonation);
@@ -192,9 +188,7 @@ namespace App.Resources
                 throw e;
             }
 
-            NamedPipeClientStream response = pipe;
-
-            return response;
+            return pipe;
         }
     }
 }

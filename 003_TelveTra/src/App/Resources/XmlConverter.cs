@@ -21,7 +21,7 @@ namespace App.Resources
             }
 
             var serializer = new XmlSerializer(typeof(T));
-            var writer = new StringBuilder();
+            var builder = new StringBuilder();
             var xmlWriterSetting = new XmlWriterSettings();
 
             // The output has no XML declaration and is indented, so it can be embedded as a
@@ -29,12 +29,12 @@ namespace App.Resources
             xmlWriterSetting.OmitXmlDeclaration = true;
             xmlWriterSetting.Indent = true;
 
-            using (var x = XmlWriter.Create(writer, xmlWriterSetting))
+            using (var xmlWriter = XmlWriter.Create(builder, xmlWriterSetting))
             {
-                serializer.Serialize(x, obj);
+                serializer.Serialize(xmlWriter, obj);
             }
 
-            return writer.ToString();
+            return builder.ToString();
         }
 
         public static T Deserialize(string xml)

@@ -79,10 +79,10 @@ namespace TelveTra.Interops
 			{
 				// The old list is read before storing and the new list is read back after, so the
 				// event carries the favourites exactly as the configuration now holds them.
-				Channel[] oldFavouries = FavouriteChannels;
+				Channel[] oldFavourites = FavouriteChannels;
 				ConfigurationService.Instance().SetConfigValue(ConfigurationService.FAVOURITES, XmlConverter<Channel[]>.Serialize(value));
 				Channel[] newFavourites = FavouriteChannels;
-				FavouritesChangedEventArgs favouritesChanged = new FavouritesChangedEventArgs(oldFavouries, newFavourites);
+				FavouritesChangedEventArgs favouritesChanged = new FavouritesChangedEventArgs(oldFavourites, newFavourites);
 				OnFavouritesChanged(favouritesChanged);
 			}
 		}
