@@ -111,7 +111,7 @@ namespace App.Resources
                     message = CommandPrefix + name + Separator + value;
                     // The command is written without reading a reply, so the caller cannot tell
                     // whether the service acted on it.
-                    reader.ke(message);
+                    reader.WriteMessage(message);
                 }
                 finally
                 {
@@ -152,7 +152,7 @@ namespace App.Resources
             try
             {
                 reader = new PipeMessageReader(pipe);
-                reader.ke(cmd);
+                reader.WriteMessage(cmd);
             }
             finally
             {
@@ -192,10 +192,10 @@ namespace App.Resources
                     throw new NotSupportedException(StringTable.Lookup(4276) + message);
                 }
 
-                reader.ke(message);
+                reader.WriteMessage(message);
                 // Blocks until the service writes a reply on the same connection; the write must come
                 // first or both sides wait.
-                response = reader.ke();
+                response = reader.ReadMessage();
             }
             finally
             {
@@ -218,9 +218,9 @@ namespace App.Resources
                 try
                 {
                     reader = new PipeMessageReader(pipe);
-                    reader.ke(message);
+                    reader.WriteMessage(message);
 
-                    string response = reader.ke();
+                    string response = reader.ReadMessage();
 
                     return response;
                 }

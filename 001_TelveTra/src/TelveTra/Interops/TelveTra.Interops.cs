@@ -61,7 +61,7 @@ namespace TelveTra.Interops
                             };
                 // Materialising the list here runs the query while the reader is still open;
                 // returning the deferred query would read from a disposed stream.
-                return new Collection<Channel>(channels.Cast<Channel>().ToList());
+                return new Collection<Channel>(channels.ToList());
             }
         }
 
@@ -93,14 +93,14 @@ namespace TelveTra.Interops
         {
             // The directory value is appended to the application data path with no separator, so
             // it has to carry its own leading separator for the path to fall inside that folder.
-            string seeFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + settingsDirectory;
+            string settingsFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + settingsDirectory;
             settingsFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + settingsDirectory + settingsFileName;
 
             if (!File.Exists(settingsFile))
             {
-                if (!Directory.Exists(seeFolder))
+                if (!Directory.Exists(settingsFolder))
                 {
-                    Directory.CreateDirectory(seeFolder);
+                    Directory.CreateDirectory(settingsFolder);
                 }
 
                 StringBuilder stringBuilder = new StringBuilder();

@@ -9,29 +9,29 @@ namespace TelveTra.BusinessModel.EventArgs
     /// </summary>
     public class DeviceFoundEventArgs
     {
-        private string ipf;
-        private Device df;
+        private string _ipAddress;
+        private Device _device;
 
         public string IPAddress
         {
             get
             {
-                return ipf;
+                return _ipAddress;
             }
             set
             {
-                ipf = value;
+                _ipAddress = value;
             }
         }
         public Device Device
         {
             get
             {
-                return df;
+                return _device;
             }
             set
             {
-                df = value;
+                _device = value;
             }
         }
 
@@ -41,8 +41,8 @@ namespace TelveTra.BusinessModel.EventArgs
         /// </summary>
         public DeviceFoundEventArgs(String ip, Device device)
         {
-            this.ipf = ip;
-            this.df = device;
+            this._ipAddress = ip;
+            this._device = device;
         }
     }
 }
