@@ -51,22 +51,22 @@ namespace TelveTra.Interops.Remote
             {
                 // EndWaitForConnection must finish before any read; reading an unconnected pipe fails.
                 pipe.EndWaitForConnection(ar);
-                string s = reader.ReadString();
-                if (s != null && s.StartsWith(messagePrefix))
+                string message = reader.ReadString();
+                if (message != null && message.StartsWith(messagePrefix))
                 {
-                    string[] strArray = s.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+                    string[] fields = message.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                     // Field 0 is the prefixed header and field 1 the event key; a message with no key
                     // raises nothing. RemoveEmptyEntries drops empty fields, so an empty value shifts
                     // the later fields down by one.
-                    string key = strArray.Length > 1 ? strArray[1] : null;
+                    string key = fields.Length > 1 ? fields[1] : null;
                     if (key != null)
                     {
-                        int num;
+                        int eventCode;
                         // The lookup table is built lazily on the first keyed message and shared by
                         // all instances through the static field.
                         if (eventCodes == null)
                         {
-                            Dictionary<string, int> dictionary = new Dictionary<string, int>(6) {
+                            eventCodes = new Dictionary<string, int>(6) {
                                 { 
                                     ResourceStrings.LookupString(16656),
                                     0
@@ -92,12 +92,11 @@ namespace TelveTra.Interops.Remote
                                     5
                                 }
                             };
-                            eventCodes = dictionary;
                         }
                         // Unknown keys are ignored and the loop simply waits for the next client.
-                        if (eventCodes.TryGetValue(key, out num))
+                        if (eventCodes.TryGetValue(key, out eventCode))
                         {
-                            switch (num)
+                            switch (eventCode)
                             {
                                 case 0:
                                     {
@@ -106,7 +105,7 @@ namespace TelveTra.Interops.Remote
                                         // Volume needs four fields, for example header, key, "10",
                                         // "15" giving old 10 and new 15; a non-numeric value drops the
                                         // message.
-                                        if (strArray.Length > 3 && int.TryParse(strArray[2], out oldVolume) && int.TryParse(strArray[3], out newVolume))
+                                        if (fields.Length > 3 && int.TryParse(fields[2], out oldVolume) && int.TryParse(fields[3], out newVolume))
                                         {
                                             this.OnVolumeChanged(new VolumeChangedEventArgs(oldVolume, newVolume));
                                         }
@@ -116,16 +115,16 @@ namespace TelveTra.Interops.Remote
                                 case 1:
                                     // Favourites and channel messages carry the old and new values as
                                     // XML in fields 2 and 3, always old first.
-                                    if (strArray.Length > 3)
+                                    if (fields.Length > 3)
                                     {
-                                        this.OnFavouritesChanged(new FavouritesChangedEventArgs(XmlConverter<Channel[]>.Deserialize(strArray[2]), XmlConverter<Channel[]>.Deserialize(strArray[3])));
+                                        this.OnFavouritesChanged(new FavouritesChangedEventArgs(XmlConverter<Channel[]>.Deserialize(fields[2]), XmlConverter<Channel[]>.Deserialize(fields[3])));
                                     }
                                     break;
 
                                 case 2:
-                                    if (strArray.Length > 3)
+                                    if (fields.Length > 3)
                                     {
-                                        this.OnCurrentChannelChanged(new CurrentChannelChangedEventArgs(XmlConverter<Channel>.Deserialize(strArray[2]), XmlConverter<Channel>.Deserialize(strArray[3])));
+                                        this.OnCurrentChannelChanged(new CurrentChannelChangedEventArgs(XmlConverter<Channel>.Deserialize(fields[2]), XmlConverter<Channel>.Deserialize(fields[3])));
                                     }
                                     break;
 
@@ -154,7 +153,6 @@ namespace TelveTra.Interops.Remote
             // has connected cannot wait for a second client; without this no further messages
             // would arrive.
             this.pipeServer.Close();
-            this.pipeServer = null;
             this.pipeServer = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
             this.pipeServer.BeginWaitForConnection(new AsyncCallback(this.OnConnection), this.pipeServer);
         }
