@@ -14,9 +14,9 @@ namespace TelveTra.Interops.Remote
     /// </summary>
     public class ApiEventServer
     {
-        private static readonly string _identifier = StringTable.Lookup(4470);
+        private static readonly string _pipeName = StringTable.Lookup(4470);
         private static readonly string[] _splitSeparator = new string[] { StringTable.Lookup(4341) };
-        private static readonly string _eventSeparatorStr = StringTable.Lookup(4451);
+        private static readonly string _eventMarker = StringTable.Lookup(4451);
         private static Dictionary<string, int> _eventTypeIndices;
         private NamedPipeServerStream _pipe;
 
@@ -34,11 +34,11 @@ namespace TelveTra.Interops.Remote
 
         public ApiEventServer()
         {
-            _pipe = new NamedPipeServerStream(_identifier, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-            _pipe.BeginWaitForConnection(_WaitForConnectionCallback, _pipe);
+            _pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+            _pipe.BeginWaitForConnection(WaitForConnectionCallback, _pipe);
         }
 
-        private void _WaitForConnectionCallback(IAsyncResult result)
+        private void WaitForConnectionCallback(IAsyncResult result)
         {
             // The pipe is disposed after each message, so every notice needs its own client
             // connection.
@@ -52,7 +52,7 @@ namespace TelveTra.Interops.Remote
                     pipe.EndWaitForConnection(result);
                     string data = reader.ReadMessage();
 
-                    if (data.StartsWith(_eventSeparatorStr))
+                    if (data.StartsWith(_eventMarker))
                     {
                         // Empty pieces are dropped, so the event type lands at index 1 after the
                         // leading marker, and the arguments from index 2 onward.
@@ -120,9 +120,8 @@ namespace TelveTra.Interops.Remote
             }
             // The next server instance is created only after the previous one is disposed, because
             // the pipe allows one instance at a time.
-            _pipe = null;
-            _pipe = new NamedPipeServerStream(_identifier, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-            _pipe.BeginWaitForConnection(_WaitForConnectionCallback, _pipe);
+            _pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+            _pipe.BeginWaitForConnection(WaitForConnectionCallback, _pipe);
         }
 
         private void OnVolumeChanged(VolumeChangedEventArgs e)
