@@ -220,9 +220,7 @@ namespace App.Resources
                     reader = new PipeMessageReader(pipe);
                     reader.WriteMessage(message);
 
-                    string response = reader.ReadMessage();
-
-                    return response;
+                    return reader.ReadMessage();
                 }
                 finally
                 {
