@@ -391,9 +391,9 @@ namespace qctv_config
         {
             // The stream is read with ToArray only after the writer is closed, so all buffered
             // output is included.
-            MemoryStream li_stream = new MemoryStream();
+            MemoryStream stream = new MemoryStream();
 
-            XmlWriter writer = XmlWriter.Create(li_stream);
+            XmlWriter writer = XmlWriter.Create(stream);
 
             try
             {
@@ -445,7 +445,7 @@ namespace qctv_config
 
                 // _data is assigned in both branches because it is an out parameter. On success it
                 // holds the full XML document.
-                _data = li_stream.ToArray();
+                _data = stream.ToArray();
             }
             catch (Exception ex)
             {
